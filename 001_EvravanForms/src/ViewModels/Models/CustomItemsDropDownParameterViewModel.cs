@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Reactive.Disposables;
+using System.Reactive.Linq;
+using System.Threading.Tasks;
+using Evravan.Forms.Models;
+using Evravan.Forms.Services;
+using Evravan.Forms.Utils;
+using Microsoft.Extensions.Logging;
+
+namespace Evravan.Forms.ViewModels.Models
+{
+    /// <summary>
+    /// Drop-down parameter: shows only choosable items, keeps the selection in line with the device
+    /// value for the active set, and sends a new selection to the device.
+    /// </summary>
+    public class CustomItemsDropDownParameterViewModel : AbstractParameterViewModel
+    {
+        private readonly List<DropDownParameterItemViewModel> _items;
+        private readonly CompositeDisposable _itemSubscriptions = new CompositeDisposable();
+        private readonly IDriveControlTwin _driveControlTwin;
+
+        public ObservableCollection<DropDownParameterItemViewModel> Items { get; } = new ObservableCollection<DropDownParameterItemViewModel>();
+
+        private readonly IDisposable _selectedItemSubscription;
+        private readonly IDisposable _paramterSubscription;
+
+        private DropDownParameterItemViewModel _selectedItem;
+
+        public CustomItemsDropDownParameterViewModel(Parameter parameter, List<DropDownParameterItemViewModel> items, ILanguageService languageService, IDriveControlTwin driveControlTwin, IToastService toastService, IExpertModeStatefulService expertModeStatefulService) 
+            : base(parameter, languageService, expertModeStatefulService)
+        {
+            _items = items;
+            _driveControlTwin = driveControlTwin;
+
+            var errorToast =
+                toastService.CreateError(
+                    languageService.GetUI("Error_Title_Common"),
+                    languageService.GetUI("Popup_Error_SendingError")
+                );
+
+            SetItems();
+
+            // Each selection, combined with the latest active set, is sent to the device; the
+            // item's own Execute runs only after the parameter write succeeded.
+            _selectedItemSubscription = this.OnPropertyChanges(vm => vm.SelectedItem)
+                .WhereNotNull()
+                .CombineLatest(
+                    _driveControlTwin.ActiveParaSet,
+                    (item, param) => (item: item, param: param))
+                .SelectMany(async data =>
+                {
+                    var paramSet = await SetParameter(data.item, data.param);
+                    if (paramSet)
+                        paramSet =    await data.item.Execute(data.param);
+                    return paramSet;
+                })
+                .WhereIsFalse()
+                .LogError()
+                .Schedule(CreateOn.NewThread)
+                .Subscribe(_ => errorToast.Show(), _ => errorToast.Show());
+
+            //set parameter-value when other parameter is selected
+            _paramterSubscription = _driveControlTwin.Parameter
+                .Select(p => p[(int)Parameter.Index]).CombineLatest(
+                    _driveControlTwin.ActiveParaSet,
+                    (param, paraset) => (parameter: param, paraset: paraset))
+                .Schedule(NextOn.UI)
+                .Subscribe(data =>
+                {
+                    Parameter = data.parameter;
+                    // Setting SelectedItem here also goes through the selection stream above, so a
+                    // value arriving from the device is sent back to it.
+                    UpdateSelectedItem((data.parameter, data.paraset));
+                });
+        }
+
+        private void UpdateSelectedItem((Parameter parameter, Paraset paraset) data)
+        {
+            // The device value is cast to int and matched to item indices; for example 2.0 selects
+            // the item with Index 2.
+            var selectedItems = Items.Where(x => x.Index == (int)(data.paraset == Paraset.Actual
+                                                    ? data.parameter.ValueAct
+                                                    : data.parameter.ValueDef)).ToList();
+            // With no match or several matches the selection is left unchanged and only logged.
+            if (selectedItems.Count == 1)
+                SelectedItem = selectedItems.First();
+            else
+                IoC.Get<ILogger>().LogInformation($"Got {selectedItems.Count} possible selected items! Don't know which is the right one!");
+        }
+
+        private bool IndexIsSameAsParameter((DropDownParameterItemViewModel pitem, Paraset paraset) data)
+        {
+            return data.pitem.Index == (int)(data.paraset == Paraset.Actual ? Parameter.ValueAct : Parameter.ValueDef);
+        }
+
+        private async Task<bool> SetParameter(DropDownParameterItemViewModel pitem, Paraset paraset)
+        {
+            var result = await _driveControlTwin.SetParameter(Parameter, paraset, pitem.Index).GetAwaiter();
+            return result;
+        }
+
+        private void SetItems()
+        {
+            foreach (var item in _items)
+            {
+                if (String.IsNullOrEmpty(item.Title))
+                {
+                    try
+                    {
+                        item.Title = LanguageService.GetProtocol($"pvalue_{Parameter.Index}_{item.Index}");
+                        if (item.Title == NoValueSymbol)
+                        {
+                            // Thrown so the NoValueSymbol result and a failed lookup both end in
+                            // the same "undefined" title.
+                            throw new Exception("Value is NoValueSymbol");
+                        }
+                    }
+                    catch (Exception)
+                    {
+                        item.Title = LanguageService.GetUI("Commissioning_Parameter_Undefined");
+                    }
+                }
+                
+                // The current selection is checked before the CanChoose filter, so an item that
+                // cannot be chosen can still become selected without being listed.
+                _itemSubscriptions.Add(Observable.Return(item)
+                    .CombineLatest(_driveControlTwin.ActiveParaSet, (itm, param) => (itm, param))
+                    .Do(SetSelectedItem)
+                    .Where(data => data.itm.CanChoose)
+                    .Subscribe(data => Items.Add(data.itm)));
+            }
+        }
+        
+        private void SetSelectedItem((DropDownParameterItemViewModel itm, Paraset param) data)
+        {
+            if (IndexIsSameAsParameter(data))
+                SelectedItem = data.itm;
+        }
+
+        public DropDownParameterItemViewModel SelectedItem
+        {
+            get => _selectedItem;
+            set => SetProperty(ref _selectedItem, value);
+        }
+
+        public override void Dispose()
+        {
+            _selectedItemSubscription?.Dispose();
+            _paramterSubscription?.Dispose();
+            _itemSubscriptions?.Dispose();
+            base.Dispose();
+        }
+    }
+}

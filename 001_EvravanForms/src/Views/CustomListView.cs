@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace Evravan.Forms.Views
+{
+    /// <summary>
+    /// Subclass of ListView with no added behaviour, so XAML can refer to this type.
+    /// </summary>
+    public class CustomListView : ListView
+    {
+        public CustomListView() { }
+    }
+}

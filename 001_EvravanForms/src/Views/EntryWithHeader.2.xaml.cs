@@ -1,0 +1,16 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Evravan.Forms.Views
+{
+	public partial class EntryWithHeader : ContentView
+	{
+		/// <summary>
+		/// A labelled input field; all its layout lives in the XAML.
+		/// </summary>
+		public EntryWithHeader()
+		{
+			InitializeComponent();
+		}
+	}
+}
