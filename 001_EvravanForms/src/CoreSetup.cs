@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Reflection;
 using Evravan.Forms.Converters;
-using Evravan.Forms.Extensions;
 using Evravan.Forms.Services;
 using Microsoft.Extensions.Logging;
 using Prism;
@@ -96,7 +95,7 @@ namespace Evravan.Forms
             // the first generic overload with two type arguments; renaming or removing it makes
             // First throw at startup.
             var linkGeneric = ioc.GetType().GetMethods().First(x =>
-                x.Name == nameof(AppExtensions.LinkViewModelToView) &&
+                x.Name == nameof(IoC.LinkViewModelToView) &&
                 x.IsGenericMethod &&
                 x.GetGenericArguments().Length == 2);
 

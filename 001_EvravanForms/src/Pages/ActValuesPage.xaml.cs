@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Evravan.Forms.Converter;
 
 namespace Evravan.Forms.Pages
 {

@@ -1,6 +1,4 @@
-using Evravan.Forms.BindingMarkupExtension;
 using Evravan.Forms.Services;
-using Evravan.Forms.Utilities;
 using Evravan.Forms.Views;
 using Microsoft.Extensions.Logging;
 using System.Linq;

@@ -1,4 +1,3 @@
-using Evravan.Forms.Model;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

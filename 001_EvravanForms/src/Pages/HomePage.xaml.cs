@@ -1,14 +1,9 @@
-using Evravan.ServiceRefTwin.Contracts;
 using Prism.Services;
 using System;
 using Microsoft.Extensions.Logging;
 using Prism.AppModel;
-using Evravan.BL;
 using Microsoft.Extensions.Configuration;
 using Xamarin.Forms;
-using Evravan.ServiceRefTwin.DataSource;
-using Evravan.ServiceRefTwin;
-using Evravan.Blobs;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 

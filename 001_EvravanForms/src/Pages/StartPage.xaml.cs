@@ -1,9 +1,7 @@
 using Prism.Common;
-using Evravan.Service.StartUp;
 using Prism.Navigation;
 using System;
 using System.Reactive.Linq;
-using Evravan.Forms.Pages.Flow;
 using Xamarin.Forms;
 using System.Reactive.Subjects;
 using Evravan.Forms.Views;

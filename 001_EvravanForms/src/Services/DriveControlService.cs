@@ -530,7 +530,7 @@ namespace Evravan.Forms.Services
         private async Task<byte[]> Send((int size, byte[] telegram) telegram)
         {
             var simpleResultPosted = Observable.FromAsync(() =>
-                Device.Send(telegram.telegram, size: telegram.size));
+                Device.Send(telegram.telegram, 0, telegram.size));
 
             var dataTransmittedEvent = Observable.FromEventPattern(x => Device.DataTransmitted += x,
                 x => Device.DataTransmitted -= x);

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Xml.Linq;
-using Evravan.Forms.Resources;
 using Evravan.Forms.Services;
 using Evravan.Forms.Utils;
 

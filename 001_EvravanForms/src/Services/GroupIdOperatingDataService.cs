@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Xml.Linq;
 using Evravan.Forms.Converters;
-using Evravan.Forms.Resources;
 using Evravan.Forms.Services;
 using Evravan.Forms.Utils;
 

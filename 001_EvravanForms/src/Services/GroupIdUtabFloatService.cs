@@ -96,7 +96,7 @@ namespace Evravan.Forms.Services
         /// </summary>
         private static string GetActData(TwinData twinData, int i)
         {
-            return twinData.ActiveParaSet == ActiveParameterSet.Set1
+            return twinData.ActiveParaSet == Paraset.ActValue
                 ? twinData.Parameter[i].ValueAct.ToString(CultureInfo.InvariantCulture)
                 : twinData.Parameter[i].ValueDef.ToString(CultureInfo.InvariantCulture);
         }

@@ -40,10 +40,9 @@ namespace Evravan.Forms.Services
         Task<bool> SetParameter(Parameter parameter);
 
         /// <summary>
-        /// Returns bit masks of active and latched errors, each together with its ignored
-        /// counterpart.
+        /// Returns bit masks of active and latched errors, application (Appl) and power section (LE).
         /// </summary>
-        Task<(ulong actErrors, ulong actIgnoredErrors, ulong latchErrors, ulong latchIgnoredErrors)> GetErrors();
+        Task<(ulong Appl, ulong LE, ulong Appl_Latch, ulong LE_Latch)> GetErrors();
 
         Task<bool> ConfirmErrors();
 

@@ -34,8 +34,8 @@ namespace Evravan.Forms.Services
         /// <param name="recipient">Recipient.</param>
         /// <param name="title">Subject.</param>
         /// <param name="body">Body.</param>
-        /// <param name="file">The file parameter.</param>
-        Task<bool> SendMail(string recipient, string title, string body, Stream file);
+        /// <param name="attachment">The file parameter.</param>
+        Task<bool> SendMail(string recipient, string title, string body, Stream attachment);
 
         /// <summary>
         /// Returns the installed app version for display and reports.

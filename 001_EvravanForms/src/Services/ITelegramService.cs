@@ -11,11 +11,11 @@ namespace Evravan.Forms.Services
         /// </summary>
         /// <param name="index">TAB Index ub HEX.</param>
         /// <returns></returns>
-        (int length, byte[] data) CreateRDTableTelegram(ushort index);
+        (int size, byte[] data) CreateRDTableTelegram(ushort index);
 
-        (int length, byte[] data) CreateWRTableTelegram(ushort index, byte[] data);
+        (int size, byte[] data) CreateWRTableTelegram(ushort tabIndex, byte[] data);
 
-        (int length, byte[] data) CreateWRRDTableTelegram(ushort index, byte[] data, bool read);
+        (int size, byte[] data) CreateWRRDTableTelegram(ushort tabIndex, byte[] data, bool receiveData = false);
 
         /// <summary>
         /// Extracts the payload of a received telegram of the given size.

@@ -177,10 +177,10 @@ namespace Evravan.Forms.Services
 
             // If parameter 257's default or user name equals the current locale code, the device's
             // own name texts are used instead of the translated ones.
-            if (LocaleFromLanguage(SelectedLanguage) == _parameter257DefName)
+            if (SelectedLanguage.LocaleFromLanguage() == _parameter257DefName)
                 return parameter.DefName;
 
-            if (LocaleFromLanguage(SelectedLanguage) == _parameter257UsrName)
+            if (SelectedLanguage.LocaleFromLanguage() == _parameter257UsrName)
                 return parameter.UsrName;
 
             // Whitelabel entries take precedence, then the device's own names, then the

@@ -171,7 +171,7 @@ namespace Evravan.Forms.Services
         {
             // In Set0 the actual value is used, and in any other set the default value. The float
             // is truncated to an int to build the text key.
-            return paraset == Paraset.Set0 ? (int)parameter.ValueAct : (int)parameter.ValueDef;
+            return paraset == Paraset.ActValue ? (int)parameter.ValueAct : (int)parameter.ValueDef;
         }
     }
 }

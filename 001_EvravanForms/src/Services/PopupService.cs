@@ -221,7 +221,10 @@ namespace Evravan.Forms.Services
             }
         }
     }
+}
 
+namespace Evravan.Forms
+{
     /// <summary>
     /// Canceled is true only when the user dismissed the popup. Result is meaningful only when
     /// Canceled is false.

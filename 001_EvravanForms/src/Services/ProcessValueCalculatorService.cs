@@ -176,6 +176,6 @@ namespace Evravan.Forms.Services
         /// The active parameter set selects the actual values. Any other set uses the default
         /// values.
         /// </summary>
-        private static float GetValue(Parameter parameter, Paraset paraset) => paraset == Paraset.Actual ? parameter.ValueAct : parameter.ValueDef;
+        private static float GetValue(Parameter parameter, Paraset paraset) => paraset == Paraset.ActValue ? parameter.ValueAct : parameter.ValueDef;
     }
 }

@@ -26,6 +26,14 @@ namespace Evravan.Forms.Utils
             return disposable;
         }
 
+        /// <summary>
+        /// Adds the disposable to the CompositeDisposable, which disposes it together with the rest.
+        /// </summary>
+        public static T DisposeWith<T>(this T disposable, CompositeDisposable compositeDisposable) where T : IDisposable
+        {
+            return disposable.DependsOn(compositeDisposable);
+        }
+
         public static T DependsOn<T>(this T disposable, CancellationDisposable cancellationDisposable) where T : IDisposable
         {
             // The disposable is disposed when the token is cancelled, or at once if it already is.

@@ -433,7 +433,7 @@ namespace Evravan.Forms.ViewModels
         /// </summary>
         private static float GetValue(Parameter parameter, Paraset paraset)
         {
-            return paraset == Paraset.Actual
+            return paraset == Paraset.ActValue
                 ? parameter.ValueAct
                 : parameter.ValueDef;
         }

@@ -82,7 +82,7 @@ namespace Evravan.Forms.ViewModels
                 {
                     //Wenn Seite nicht unter aktuellem Passwortlevel gesehen werden kann -> HomePage
                     if (!CanShowHmiParameter(HmiParameterIndexForPage))
-                        _ = NavigationService.ClearStackAndNavigateAsync("HomePage");
+                        NavigationService.ClearStackAndNavigateAsync("HomePage");
                 })
                 .DependsOn(this, "WatchExpertModeHmiParamterReadLevelForPage");
         }

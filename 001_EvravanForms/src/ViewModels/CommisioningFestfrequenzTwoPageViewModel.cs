@@ -111,7 +111,7 @@ namespace Evravan.Forms.ViewModels
         /// </summary>
         private static int GetValue(Parameter parameter, Paraset paraset)
         {
-            return paraset == Paraset.ActiveParaset0 ? (int) parameter.ValueAct : (int) parameter.ValueDef;
+            return paraset == Paraset.ActValue ? (int) parameter.ValueAct : (int) parameter.ValueDef;
         }
 
         /// <summary>

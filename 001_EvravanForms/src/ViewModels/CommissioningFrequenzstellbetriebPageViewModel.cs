@@ -193,7 +193,7 @@ namespace Evravan.Forms.ViewModels
         /// </summary>
         private static int GetValue(Parameter parameter, Paraset paraset)
         {
-            return paraset == Paraset.Active ? (int)parameter.ValueAct : (int)parameter.ValueDef;
+            return paraset == Paraset.ActValue ? (int)parameter.ValueAct : (int)parameter.ValueDef;
         }
 
         /// <summary>

@@ -400,7 +400,7 @@ namespace Evravan.Forms.ViewModels
         /// default values.
         /// </summary>
         private static double GetValue(Paraset paraset, Parameter parameter) =>
-            paraset == Paraset.Ps ? parameter.ValueAct : parameter.ValueDef;
+            paraset == Paraset.ActValue ? parameter.ValueAct : parameter.ValueDef;
 
         /// <summary>
         /// This runs when the popup sets a value. It stores the value rounded to one decimal, and

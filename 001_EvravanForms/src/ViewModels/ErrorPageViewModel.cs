@@ -121,7 +121,7 @@ namespace Evravan.Forms.ViewModels
             Twin.ErrorInfo.CombineLatest(Twin.GetCurrentAndLatchErrors,
                     (histErros, currAndLes) => (histErros, currAndLes))
                 .Prepare(() => { IsLoading = true; })
-                .Schedule(NewThread, UI)
+                .Schedule(CreateOn.NewThread, UI)
                 .Subscribe(errors =>
                 {
                     // Both lists are emptied on every emission, so the screen always shows one
@@ -175,7 +175,7 @@ namespace Evravan.Forms.ViewModels
             // show the state after confirming.
             return await Observable.FromAsync(() => Twin.ConfirmErrors())
                 .DoComplete(SubscribeErrors)
-                .Schedule(NewThread);
+                .Schedule(CreateOn.NewThread);
         }
     }
 }

@@ -165,7 +165,7 @@ namespace Evravan.Forms.ViewModels
         /// Parameter set one reads ValueAct; every other set reads ValueDef.
         /// </summary>
         static float GetValueForParaset(Evravan.Forms.Models.Parameter p, Evravan.Forms.Models.Paraset pSet)
-            => pSet == Evravan.Forms.Models.Paraset.ParasetOne ? p.ValueAct : p.ValueDef;
+            => pSet == Evravan.Forms.Models.Paraset.ActValue ? p.ValueAct : p.ValueDef;
 
         void ReadDataFromPs()
         {

@@ -4,6 +4,7 @@ using Evravan.Forms.Utils;
 using Microsoft.Extensions.Logging;
 using Prism.Commands;
 using Prism.Navigation;
+using System;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 

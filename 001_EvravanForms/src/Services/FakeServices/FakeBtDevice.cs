@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Threading.Tasks;
-using Evravan.Forms.Annotations;
+using JetBrains.Annotations;
 
 namespace Evravan.Forms.Services.FakeServices
 {

@@ -184,7 +184,7 @@ namespace Evravan.Forms.Services.FakeServices
 
         public IObservable<Paraset> ActiveParaSet { get; private set; }
 
-        public IObservable<(List<CurrentError> CurrentError, List<CurrentError> LastError)> GetCurrentAndLatchErrors
+        public IObservable<(List<CurrentError> currentErrors, List<CurrentError> latchErrors)> GetCurrentAndLatchErrors
         {
             get; private set;
         }
@@ -229,7 +229,7 @@ namespace Evravan.Forms.Services.FakeServices
         {
             // The setpoint is a percentage of parameter 1's actual value, truncated to one
             // decimal. For example, 50 with 50.07 gives 50 · 50.0 / 100 = 25.
-            _customOperatingDataSubject.Value.f_soll = value * (float) _parameterSubject.Value[1].ValueAct.TruncateDoublePlaces(1) / 100;
+            _customOperatingDataSubject.Value.f_soll = value * (float) ((double)_parameterSubject.Value[1].ValueAct).TruncateDoublePlaces(1) / 100;
             _customOperatingDataSubject.OnNext(_customOperatingDataSubject.Value);
             return Observable.Return(true);
         }

@@ -81,7 +81,7 @@ namespace Evravan.Forms.ViewModels.Models
         {
             // The device value is cast to int and matched to item indices; for example 2.0 selects
             // the item with Index 2.
-            var selectedItems = Items.Where(x => x.Index == (int)(data.paraset == Paraset.Actual
+            var selectedItems = Items.Where(x => x.Index == (int)(data.paraset == Paraset.ActValue
                                                     ? data.parameter.ValueAct
                                                     : data.parameter.ValueDef)).ToList();
             // With no match or several matches the selection is left unchanged and only logged.
@@ -93,7 +93,7 @@ namespace Evravan.Forms.ViewModels.Models
 
         private bool IndexIsSameAsParameter((DropDownParameterItemViewModel pitem, Paraset paraset) data)
         {
-            return data.pitem.Index == (int)(data.paraset == Paraset.Actual ? Parameter.ValueAct : Parameter.ValueDef);
+            return data.pitem.Index == (int)(data.paraset == Paraset.ActValue ? Parameter.ValueAct : Parameter.ValueDef);
         }
 
         private async Task<bool> SetParameter(DropDownParameterItemViewModel pitem, Paraset paraset)

@@ -53,7 +53,7 @@ namespace Evravan.Forms.ViewModels.Models
 
             // Reads the parameter instance passed to the constructor, so only a change of the
             // active set updates the shown value.
-            _actParasetSubscription = driveControlTwin.ActiveParaSet.Subscribe(paraset => ActValue = paraset == Paraset.Actual ? parameter.ValueAct : parameter.ValueDef);
+            _actParasetSubscription = driveControlTwin.ActiveParaSet.Subscribe(paraset => ActValue = paraset == Paraset.ActValue ? parameter.ValueAct : parameter.ValueDef);
         }
 
         private Task<bool> SetParameter(float value, Paraset activeParaset)

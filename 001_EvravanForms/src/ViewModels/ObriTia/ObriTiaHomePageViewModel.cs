@@ -209,7 +209,7 @@ namespace Evravan.Forms.ViewModels.ObriTia
             // Errors can be confirmed only when at least one error exists and none of them is
             // still active. An empty list disables confirmation.
             Twin.GetCurrentAndLatchErrors
-                .Select(x => _errorService.CreateActErrors(x.currentErrors, x.latchedErrors).ToList())
+                .Select(x => _errorService.CreateActErrors(x.currentErrors, x.latchErrors).ToList())
                 .Select(x => !x.Any(y => y.IsAct) && x.Count > 0)
                 .Subscribe(x => CanResolveErrors = x,
                     e => Logger.LogError(e, "Can't get errors!"))

@@ -174,7 +174,7 @@ namespace Evravan.Forms.ViewModels.ObriTia
 
 		private static float GetValue(Parameter parameter, Paraset paraset)
 		{
-			return paraset == Paraset.Act 
+			return paraset == Paraset.ActValue 
 				? parameter.ValueAct 
 				: parameter.ValueDef;
 		}

@@ -71,7 +71,7 @@ namespace Evravan.Forms.ViewModels.ObriTia
         {
             // Take(1) builds the dropdowns from the first parameter snapshot only; if that
             // snapshot lacks any of the three indexes, Where drops it and the page never fills in.
-            this.DependsOn(Twin.Parameter
+            DisposerExtensions.DependsOn(Twin.Parameter
                               .Schedule(CreateOn.NewThread, NextOn.UI)
                               .Take(1)
                               .Where(p => p.ContainsKey(PowerUnitParameterIndex) &&
@@ -101,7 +101,7 @@ namespace Evravan.Forms.ViewModels.ObriTia
         /// parameters; SelectMany lets reloads from quick changes overlap.
         /// </summary>
         private void SubscribeInletPressureUnitChanges() => 
-            this.DependsOn(InletPressureUnit.OnPropertyChanges(x => x.SelectedItem)
+            DisposerExtensions.DependsOn(InletPressureUnit.OnPropertyChanges(x => x.SelectedItem)
                                   .Delay(TimeSpan.FromMilliseconds(200))
                                   .SelectMany(_ => LoadParametersForInletPressureUnit())
                                   .Subscribe(_ => { },
@@ -129,7 +129,7 @@ namespace Evravan.Forms.ViewModels.ObriTia
         /// Same pattern as the inlet dropdown, for the outlet pressure unit.
         /// </summary>
         private void SubscribeOutletPressureUnitChanges() =>
-            this.DependsOn(OutletPressureUnit.OnPropertyChanges(x => x.SelectedItem)
+            DisposerExtensions.DependsOn(OutletPressureUnit.OnPropertyChanges(x => x.SelectedItem)
                                    .Delay(TimeSpan.FromMilliseconds(200))
                                    .SelectMany(_ => LoadParametersForOutletPressureUnit())
                                    .Subscribe(_ => { },
