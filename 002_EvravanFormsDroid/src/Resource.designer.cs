@@ -15,6 +15,200 @@ namespace Evravan.Forms.Droid
 		{
 			global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 		}
+		
+		public partial class Drawable
+		{
+			
+			// aapt resource value: 0x7F020000
+			public const int btnResetInactive = 2130837504;
+			
+			// aapt resource value: 0x7F020001
+			public const int btnStart = 2130837505;
+			
+			// aapt resource value: 0x7F020002
+			public const int btnStop = 2130837506;
+			
+			// aapt resource value: 0x7F020003
+			public const int checkmark = 2130837507;
+			
+			// aapt resource value: 0x7F020004
+			public const int closeDialog = 2130837508;
+			
+			// aapt resource value: 0x7F020005
+			public const int commissioningHelp = 2130837509;
+			
+			// aapt resource value: 0x7F020006
+			public const int deleteFile = 2130837510;
+			
+			// aapt resource value: 0x7F020007
+			public const int errorWhite = 2130837511;
+			
+			// aapt resource value: 0x7F020008
+			public const int forward = 2130837512;
+			
+			// aapt resource value: 0x7F020009
+			public const int icon = 2130837513;
+			
+			// aapt resource value: 0x7F02000A
+			public const int iconsNaviBersicht = 2130837514;
+			
+			// aapt resource value: 0x7F02000B
+			public const int iconsNaviBluetooth = 2130837515;
+			
+			// aapt resource value: 0x7F02000C
+			public const int iconsNaviDemomodus = 2130837516;
+			
+			// aapt resource value: 0x7F02000D
+			public const int iconsNaviExport = 2130837517;
+			
+			// aapt resource value: 0x7F02000E
+			public const int iconsNaviFehler = 2130837518;
+			
+			// aapt resource value: 0x7F02000F
+			public const int iconsNaviFehlerWhite = 2130837519;
+			
+			// aapt resource value: 0x7F020010
+			public const int iconsNaviGerTeinformation = 2130837520;
+			
+			// aapt resource value: 0x7F020011
+			public const int iconsNaviGerTeinformationWhite = 2130837521;
+			
+			// aapt resource value: 0x7F020012
+			public const int iconsNaviInbetriebnahme = 2130837522;
+			
+			// aapt resource value: 0x7F020013
+			public const int iconsNaviInbetriebnahmeWhite = 2130837523;
+			
+			// aapt resource value: 0x7F020014
+			public const int iconsNaviIstwerte = 2130837524;
+			
+			// aapt resource value: 0x7F020015
+			public const int iconsNaviIstwerteWhite = 2130837525;
+			
+			// aapt resource value: 0x7F020016
+			public const int iconsNaviParameter = 2130837526;
+			
+			// aapt resource value: 0x7F020017
+			public const int iconsNaviParameterWhite = 2130837527;
+			
+			// aapt resource value: 0x7F020018
+			public const int iconsNaviSpracheinstellungen = 2130837528;
+			
+			// aapt resource value: 0x7F020019
+			public const int iconsNaviSteuerung = 2130837529;
+			
+			// aapt resource value: 0x7F02001A
+			public const int iconsNaviSteuerungWhite = 2130837530;
+			
+			// aapt resource value: 0x7F02001B
+			public const int iconsNaviUnit = 2130837531;
+			
+			// aapt resource value: 0x7F02001C
+			public const int iconsNaviUnitWhite = 2130837532;
+			
+			// aapt resource value: 0x7F02001D
+			public const int iconsNaviVerbinden = 2130837533;
+			
+			// aapt resource value: 0x7F02001E
+			public const int iconsNavigationBack = 2130837534;
+			
+			// aapt resource value: 0x7F02001F
+			public const int iconsToastsError = 2130837535;
+			
+			// aapt resource value: 0x7F020020
+			public const int lang_cn = 2130837536;
+			
+			// aapt resource value: 0x7F020021
+			public const int lang_de = 2130837537;
+			
+			// aapt resource value: 0x7F020022
+			public const int lang_en = 2130837538;
+			
+			// aapt resource value: 0x7F020023
+			public const int lang_es = 2130837539;
+			
+			// aapt resource value: 0x7F020024
+			public const int lang_fr = 2130837540;
+			
+			// aapt resource value: 0x7F020025
+			public const int lang_it = 2130837541;
+			
+			// aapt resource value: 0x7F020026
+			public const int lang_nl = 2130837542;
+			
+			// aapt resource value: 0x7F020027
+			public const int lang_pt = 2130837543;
+			
+			// aapt resource value: 0x7F020028
+			public const int lang_ru = 2130837544;
+			
+			// aapt resource value: 0x7F020029
+			public const int menu = 2130837545;
+			
+			// aapt resource value: 0x7F02002A
+			public const int nav_logo = 2130837546;
+			
+			// aapt resource value: 0x7F02002B
+			public const int off = 2130837547;
+			
+			// aapt resource value: 0x7F02002C
+			public const int on = 2130837548;
+			
+			// aapt resource value: 0x7F02002D
+			public const int oval = 2130837549;
+			
+			// aapt resource value: 0x7F02002E
+			public const int pickerDown = 2130837550;
+			
+			// aapt resource value: 0x7F02002F
+			public const int pickerDownHighlight = 2130837551;
+			
+			// aapt resource value: 0x7F020030
+			public const int successWhite = 2130837552;
+			
+			// aapt resource value: 0x7F020031
+			public const int titleControl = 2130837553;
+			
+			static Drawable()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Drawable()
+			{
+			}
+		}
+		
+		public partial class Layout
+		{
+			
+			// aapt resource value: 0x7F030000
+			public const int Tabbar = 2130903040;
+			
+			// aapt resource value: 0x7F030001
+			public const int Toolbar = 2130903041;
+			
+			static Layout()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Layout()
+			{
+			}
+		}
+		
+		public partial class Style
+		{
+			static Style()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Style()
+			{
+			}
+		}
 	}
 }
 #pragma warning restore 1591

@@ -5,7 +5,8 @@ using Evravan.Forms.Droid.Effects;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ExportEffect(typeof(SwipeEffect), "Evravan.Forms.Droid.Effects.SwipeEffect")]
+[assembly: ResolutionGroupName("Evravan")]
+[assembly: ExportEffect(typeof(SwipeEffect), "SwipeEffect")]
 namespace Evravan.Forms.Droid.Effects
 {
     /// <summary>
