@@ -39,11 +39,11 @@ namespace Evravan.Forms.Services
         }
 
         /// <summary>
-        /// Returns the full paths of the files in the directory.
+        /// Returns the full paths of the files in the directory; none while it does not exist yet.
         /// </summary>
         public virtual Task<IEnumerable<string>> FilesInDir(string dirPath)
         {
-            return Task.FromResult<IEnumerable<string>>(Directory.GetFiles(dirPath));
+            return Task.FromResult<IEnumerable<string>>(Directory.Exists(dirPath) ? Directory.GetFiles(dirPath) : new string[0]);
         }
 
         public virtual Task DeleteFile(string path)
