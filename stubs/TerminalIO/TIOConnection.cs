@@ -1,4 +1,4 @@
-// Stand-in for the TerminalIO library's TIOConnection: a shell with no controller behind it yet, so each attempt fails.
+// Stand-in for the TerminalIO library's TIOConnection: a connection to the controller stand-in, reporting on the main loop.
 using System;
 using Android.OS;
 
@@ -6,11 +6,13 @@ namespace Com.Jalvemex.Terminalio
 {
     /// <summary>
     /// States as the library reports them: 0 disconnected, 1 connecting, 2 connected,
-    /// 3 disconnecting. No controller answers yet: the attempt starts connecting and is reported
-    /// as failed on the main loop.
+    /// 3 disconnecting. The connection starts connecting and is reported connected on the main
+    /// loop; each transmitted telegram is answered there by the controller behind it.
     /// </summary>
     public sealed class TIOConnection : Java.Lang.Object, ITIOConnection
     {
+        private readonly Controller _controller = new Controller();
+        private readonly Handler _mainLoop = new Handler(Looper.MainLooper);
         private ITIOConnectionCallback _listener;
 
         internal TIOConnection(TIOPeripheral peripheral, ITIOConnectionCallback listener)
@@ -18,14 +20,14 @@ namespace Com.Jalvemex.Terminalio
             Peripheral = peripheral;
             _listener = listener;
             ConnectionState = 1;
-            new Handler(Looper.MainLooper).Post(() =>
+            _mainLoop.Post(() =>
             {
                 if (ConnectionState != 1)
                 {
                     return;
                 }
-                ConnectionState = 0;
-                _listener?.OnConnectFailed(this, "no controller answers");
+                ConnectionState = 2;
+                _listener?.OnConnected(this);
             });
         }
 
@@ -56,9 +58,22 @@ namespace Com.Jalvemex.Terminalio
             _listener = p0;
         }
 
+        /// <summary>
+        /// Hands the telegram to the controller; on the main loop the transmission is reported,
+        /// then the controller's reply is received.
+        /// </summary>
         public void Transmit(byte[] p0)
         {
-            throw new InvalidOperationException("not connected");
+            if (ConnectionState != 2)
+            {
+                throw new InvalidOperationException("not connected");
+            }
+            _mainLoop.Post(() =>
+            {
+                var reply = _controller.Answer(p0);
+                _listener?.OnDataTransmitted(this, p0.Length, p0.Length);
+                _listener?.OnDataReceived(this, reply);
+            });
         }
     }
 }

@@ -86,9 +86,7 @@ namespace Evravan.Forms.Services
         {
             if (HasError(response))
             {
-                // The exception carries response[0], which HasError has just required to be
-                // SPF_ERR_OK, so the specific error code in response[1] is not passed on.
-                throw new SpfErrorException(response[0]);
+                throw new SpfErrorException(response[1]);
             }
         }
 

@@ -180,6 +180,12 @@ namespace Prism.Navigation
             IsChangingPages = true;
             try
             {
+                // The modal stack belongs to the application, not to its main page: the old pages
+                // leave it before the new main page is set.
+                foreach (var _ in oldModalPages ?? Enumerable.Empty<Page>())
+                {
+                    oldMainPage.Navigation.PopModalAsync(false);
+                }
                 _applicationProvider.MainPage = page;
             }
             finally
