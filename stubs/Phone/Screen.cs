@@ -119,8 +119,12 @@ namespace Evravan.Phone
                     {
                         field.Type = value =>
                         {
+                            // As on a phone: the field gets the focus, takes the text, then gives
+                            // the focus up again.
+                            ((IElementController)entry).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
                             entry.Text = value;
                             entry.SendCompleted();
+                            ((IElementController)entry).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
                         };
                     }
                     return;
@@ -134,6 +138,12 @@ namespace Evravan.Phone
                     {
                         var index = i;
                         Add($"( {picker.Items[i]} )", depth + 1, () => picker.SelectedIndex = index);
+                    }
+                    return;
+                case Image image:
+                    if (tap != null && image.Source is FileImageSource file)
+                    {
+                        Add($"* [{System.IO.Path.GetFileNameWithoutExtension(file.File)}]", depth, tap);
                     }
                     return;
                 case ActivityIndicator indicator:
