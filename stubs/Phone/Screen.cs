@@ -19,6 +19,7 @@ namespace Evravan.Phone
             public Action Tap;
             public Action<string> Type;
             public string Field;
+            public string Row;
         }
 
         private readonly List<Item> _items = new List<Item>();
@@ -46,13 +47,19 @@ namespace Evravan.Phone
             return string.Join(Environment.NewLine, _items.Select(x => new string(' ', 2 * x.Depth) + x.Text));
         }
 
-        /// <summary>Taps the first shown thing whose text is TEXT, else the first that contains it.</summary>
+        /// <summary>
+        /// Taps the first shown thing whose text is TEXT, else the first that contains it, else for
+        /// "TEXT in ROW" the first that contains TEXT in the list row that shows ROW first.
+        /// </summary>
         public bool Tap(string text)
         {
             Render();
             var tappable = _items.Where(x => x.Tap != null).ToList();
+            var inRow = Regex.Match(text, "^(.+) in (.+)$");
             var item = tappable.FirstOrDefault(x => Clean(x.Text).Equals(text, StringComparison.OrdinalIgnoreCase))
-                       ?? tappable.FirstOrDefault(x => x.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
+                       ?? tappable.FirstOrDefault(x => x.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
+                       ?? tappable.FirstOrDefault(x => inRow.Success && inRow.Groups[2].Value.Equals(x.Row, StringComparison.OrdinalIgnoreCase)
+                                                       && x.Text.IndexOf(inRow.Groups[1].Value, StringComparison.OrdinalIgnoreCase) >= 0);
             item?.Tap();
             return item != null;
         }
@@ -190,6 +197,7 @@ namespace Evravan.Phone
                 }
                 if (_items.Count > start)
                 {
+                    _items.Skip(start).Where(x => x.Row == null).ToList().ForEach(x => x.Row = Clean(_items[start].Text));
                     _items[start].Text = "- " + _items[start].Text;
                 }
             }

@@ -88,11 +88,12 @@ namespace Evravan.Forms.Views
 
         /// <summary>
         /// Accepted text becomes both the working name and Result, so Result holds the bare name
-        /// without extension.
+        /// without extension. The revert of a rejected text (its old text holds an invalid
+        /// character) is no new input and leaves the error shown.
         /// </summary>
         void HandleValidInput(IObservable<(bool hasChanged, TextChangedEventArgs)> textChangeWhenFocusedObservable) =>
             textChangeWhenFocusedObservable
-                .Where(data => !data.hasChanged)
+                .Where(data => !data.hasChanged && (data.Item2.OldTextValue ?? "").IndexOfAny(Path.GetInvalidFileNameChars()) < 0)
                 .Select(data => data.Item2.NewTextValue)
                 .Subscribe(newValue =>
                 {
@@ -104,8 +105,8 @@ namespace Evravan.Forms.Views
 
         /// <summary>
         /// Rejected input is reverted by writing the old text back. That assignment raises
-        /// TextChanged again; the old text passes validation, so the valid handler then runs and
-        /// re-enables the confirm button.
+        /// TextChanged again once this change is done; the valid handler lets that revert pass,
+        /// so the error stays shown and the confirm button disabled.
         /// </summary>
         void HandleInvalidInput(IObservable<(bool hasChanged, TextChangedEventArgs)> textChangeWhenFocusedObservable) =>
             textChangeWhenFocusedObservable
