@@ -20,9 +20,11 @@ namespace Evravan.Phone
             public Action<string> Type;
             public string Field;
             public string Row;
+            public bool Popup;
         }
 
         private readonly List<Item> _items = new List<Item>();
+        private int _inPopup;
 
         /// <summary>The page the user sees: the top modal page, else the main page.</summary>
         public static Page Page
@@ -49,12 +51,13 @@ namespace Evravan.Phone
 
         /// <summary>
         /// Taps the first shown thing whose text is TEXT, else the first that contains it, else for
-        /// "TEXT in ROW" the first that contains TEXT in the list row that shows ROW first.
+        /// "TEXT in ROW" the first that contains TEXT in the list row that shows ROW first; a shown
+        /// popup covers the page, so its things come first.
         /// </summary>
         public bool Tap(string text)
         {
             Render();
-            var tappable = _items.Where(x => x.Tap != null).ToList();
+            var tappable = _items.Where(x => x.Tap != null).OrderBy(x => !x.Popup).ToList();
             var inRow = Regex.Match(text, "^(.+) in (.+)$");
             var item = tappable.FirstOrDefault(x => Clean(x.Text).Equals(text, StringComparison.OrdinalIgnoreCase))
                        ?? tappable.FirstOrDefault(x => x.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
@@ -89,7 +92,7 @@ namespace Evravan.Phone
 
         private Item Add(string text, int depth, Action tap = null)
         {
-            var item = new Item { Text = text, Depth = depth, Tap = tap };
+            var item = new Item { Text = text, Depth = depth, Tap = tap, Popup = _inPopup > 0 };
             _items.Add(item);
             return item;
         }
@@ -172,10 +175,13 @@ namespace Evravan.Phone
                     WalkList(list, depth);
                     return;
             }
+            var popup = element is Evravan.Forms.Views.PopupContainer;
+            _inPopup += popup ? 1 : 0;
             foreach (var child in ((IElementController)element).LogicalChildren)
             {
                 Walk(child, depth + (element is Layout ? 0 : 0), tap);
             }
+            _inPopup -= popup ? 1 : 0;
         }
 
         private void WalkList(ListView list, int depth)

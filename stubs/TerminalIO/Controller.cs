@@ -11,7 +11,9 @@ namespace Com.Jalvemex.Terminalio
     /// connection meets a freshly started one). Reads return what it holds, writes replace it and
     /// are printed on the console. Beyond storing, it only acknowledges as the app expects, answers
     /// the SpsInput1 commands with SpsOutput1 bits, and reports self-commissioning for a few
-    /// seconds after table 121 is written. Unknown indexes answer SPF_ERR_ADDRESS (0x01).
+    /// seconds after table 121 is written. With EVRAVAN_CONTROLLER_ERROR_STOP set it starts in
+    /// error stop, which the error confirmation (table 133) ends by clearing the latched errors.
+    /// Unknown indexes answer SPF_ERR_ADDRESS (0x01).
     /// </summary>
     internal sealed partial class Controller
     {
@@ -19,6 +21,7 @@ namespace Com.Jalvemex.Terminalio
         private const byte ErrAddress = 0x01;
         private const int MachineStateOn = 3;
         private const int MachineStateSelfCom = 4;
+        private const int MachineStateErrorStop = 5;
         private static readonly TimeSpan SelfComTime = TimeSpan.FromSeconds(5);
 
         // SpsInput1 commands (table 169) and the SpsOutput1 bits (table 165) that answer them.
@@ -88,7 +91,7 @@ namespace Com.Jalvemex.Terminalio
                 w.Write(15870f); // electrical energy (kWh)
                 w.Write(2.2f); // power class
             });
-            _tables[88] = BitConverter.GetBytes(MachineStateOn);
+            _tables[88] = BitConverter.GetBytes(Environment.GetEnvironmentVariable("EVRAVAN_CONTROLLER_ERROR_STOP") != null ? MachineStateErrorStop : MachineStateOn);
             _tables[89] = Pack(w =>
             {
                 w.Write(0x0389); // application version 03.89
@@ -194,6 +197,11 @@ namespace Com.Jalvemex.Terminalio
                     return;
                 case 121:
                     _selfComUntil = DateTime.UtcNow + SelfComTime;
+                    break;
+                case 133:
+                    _tables[117] = BitConverter.GetBytes(0u);
+                    _tables[119] = BitConverter.GetBytes(0u);
+                    _tables[88] = BitConverter.GetBytes(MachineStateOn);
                     break;
                 case 169:
                     _tables[165] = BitConverter.GetBytes(SpsOutput1(BitConverter.ToUInt32(_tables[165], 0), BitConverter.ToUInt32(data, 0)));

@@ -40,9 +40,8 @@ namespace Evravan.Tests
             phone.Do("tap VSD+ 0001");
 
             Assert.True(phone.WaitFor("Next service", 30), phone.Show());
-            var home = phone.Show();
-            Assert.Contains("VSD+ 0001", home);
-            Assert.Contains("6.00 bar", home);
+            Assert.True(phone.WaitFor("6.00 bar"), phone.Show());
+            Assert.Contains("VSD+ 0001", phone.Show());
             Assert.Equal(540, progress.Count);
             Assert.Equal(1.0, progress.Last(), 3);
             phone.OnMain(() => IoC.Get<IDriveControlService>().Device.Disconnect());

@@ -199,7 +199,7 @@ namespace Evravan.Tests
             Assert.True(phone.WaitFor("[Save]", 30), phone.Show());
             Assert.Equal(writable, progress.Count);
             Assert.Equal(1.0, progress.Last(), 3);
-            Assert.Contains("1930 h", phone.Show());
+            Assert.True(phone.WaitFor("1930 h"), phone.Show());
             Assert.Equal(4000f, phone.OnMain(() => IoC.Get<IDriveControlTwin>().GetTwinData().Parameter.Single(p => p.Index == 152).ValueAct));
             phone.OnMain(() => IoC.Get<IDriveControlService>().Device.Disconnect());
         }
