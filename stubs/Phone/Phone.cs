@@ -129,7 +129,8 @@ namespace Evravan.Phone
             switch (parts[0].ToLowerInvariant())
             {
                 case "tap":
-                    return OnMain(() => Screen.Tap(argument)) ? null : $"nothing to tap: {argument}";
+                    // Like a user, it waits a moment for what it wants to tap to be shown and ready.
+                    return WaitFor(() => Screen.Tap(argument), 2) ? null : $"nothing to tap: {argument}";
                 case "type":
                     var field = argument.Split(new[] { ' ' }, 2);
                     var value = field.Length > 1 ? field[1] : "";

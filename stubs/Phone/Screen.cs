@@ -118,8 +118,10 @@ namespace Evravan.Phone
                     }
                     return;
                 case Button button:
+                    // The app's buttons act through their Command; one whose Command is not set yet
+                    // does nothing when touched.
                     Add(button.IsEnabled ? $"[{button.Text}]" : $"[{button.Text}] (disabled)", depth,
-                        button.IsEnabled ? () => ((IButtonController)button).SendClicked() : (Action)null);
+                        button.IsEnabled && button.Command != null ? () => ((IButtonController)button).SendClicked() : (Action)null);
                     return;
                 case Entry entry:
                     var before = _items.LastOrDefault()?.Text;
