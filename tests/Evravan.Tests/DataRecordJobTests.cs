@@ -19,21 +19,10 @@ namespace Evravan.Tests
 
         private static string Record(string name) => Path.Combine(Records, name + ".vsdplus");
 
-        private static Phone.Phone Connect()
-        {
-            var phone = TestPhone.Start();
-            Assert.True(phone.WaitFor("Demo mode"), phone.Show());
-            phone.Do("tap Connect to a device");
-            Assert.True(phone.WaitFor("VSD+ 0001"), phone.Show());
-            phone.Do("tap VSD+ 0001");
-            Assert.True(phone.WaitFor("Next service", 30), phone.Show());
-            return phone;
-        }
-
         /// <summary>Connects, saves the controller's data under the name and goes back to the start.</summary>
         private static Phone.Phone SaveRecord(string name)
         {
-            var phone = Connect();
+            var phone = TestPhone.Connect();
             phone.Do("tap Save");
             Assert.True(phone.WaitFor("Name the data record"), phone.Show());
             phone.Do("type - " + name);
@@ -56,7 +45,7 @@ namespace Evravan.Tests
         [Fact]
         public void Save_proposes_the_serial_number_refuses_bad_names_and_writes_a_good_one()
         {
-            var phone = Connect();
+            var phone = TestPhone.Connect();
 
             phone.Do("tap Save");
 
@@ -122,7 +111,7 @@ namespace Evravan.Tests
             Console.SetOut(TextWriter.Synchronized(printed));
             try
             {
-                var phone = Connect();
+                var phone = TestPhone.Connect();
                 phone.Do("tap Send by e-mail");
                 Assert.True(phone.WaitFor("Name the data record"), phone.Show());
                 phone.Do("type - mailed");

@@ -64,17 +64,6 @@ namespace Evravan.Tests
             }
         }
 
-        private static Phone.Phone Connect()
-        {
-            var phone = TestPhone.Start();
-            Assert.True(phone.WaitFor("Demo mode"), phone.Show());
-            phone.Do("tap Connect to a device");
-            Assert.True(phone.WaitFor("VSD+ 0001"), phone.Show());
-            phone.Do("tap VSD+ 0001");
-            Assert.True(phone.WaitFor("Next service", 30), phone.Show());
-            return phone;
-        }
-
         private static void Open(Phone.Phone phone, string menuEntry, string shown)
         {
             Assert.Null(phone.Do("tap menu"));
@@ -107,7 +96,7 @@ namespace Evravan.Tests
         {
             using (var log = new ControllerLog())
             {
-                var phone = Connect();
+                var phone = TestPhone.Connect();
                 Assert.True(Shows(phone, "Status", "Running"), phone.Show());
 
                 Assert.Null(phone.Do("tap Stop"));
@@ -135,7 +124,7 @@ namespace Evravan.Tests
             {
                 using (var log = new ControllerLog())
                 {
-                    var phone = Connect();
+                    var phone = TestPhone.Connect();
                     Assert.True(Shows(phone, "Status", "Error"), phone.Show());
                     // The status bar becomes tappable with the next machine state read.
                     Assert.True(phone.WaitFor(() => ((BaseConnectedStateViewModel)Phone.Screen.Page.BindingContext).StatusTappedCommand != null));
@@ -166,7 +155,7 @@ namespace Evravan.Tests
         {
             using (var log = new ControllerLog())
             {
-                var phone = Connect();
+                var phone = TestPhone.Connect();
                 Open(phone, "Parameters", "20 Hz");
 
                 Assert.Null(phone.Do("tap 20 Hz"));
@@ -187,7 +176,7 @@ namespace Evravan.Tests
         {
             using (var log = new ControllerLog())
             {
-                var phone = Connect();
+                var phone = TestPhone.Connect();
                 phone.OnMain(ControlPageViewModel.Reset);
                 Open(phone, "Manual control", "14: MMI/PC");
                 Assert.Null(phone.Do("tap 14: MMI/PC"));
@@ -229,7 +218,7 @@ namespace Evravan.Tests
         {
             using (var log = new ControllerLog())
             {
-                var phone = Connect();
+                var phone = TestPhone.Connect();
                 Open(phone, "Commissioning", "400 V");
                 Assert.Null(phone.Do("tap 400 V"));
                 Assert.True(phone.WaitFor("Range: 0 to 480 V"), phone.Show());
@@ -266,7 +255,7 @@ namespace Evravan.Tests
         {
             using (var log = new ControllerLog())
             {
-                var phone = Connect();
+                var phone = TestPhone.Connect();
                 var states = new List<MachineState>();
                 using (phone.OnMain(() => IoC.Get<IDriveControlTwin>().MachineStateObservable.Subscribe(x => { lock (states) states.Add(x); })))
                 {
@@ -298,7 +287,7 @@ namespace Evravan.Tests
         [Fact]
         public void Actual_values_and_errors_follow_the_controller_while_shown()
         {
-            var phone = Connect();
+            var phone = TestPhone.Connect();
             Open(phone, "Actual values", "Process data");
             Assert.Null(phone.Do("tap Process data"));
             Assert.True(Shows(phone, "PLC output 1", "18"), phone.Show());

@@ -23,6 +23,18 @@ namespace Evravan.Tests
         }
 
         public static Phone.Phone Start(string file = null) => Phone.Phone.Start(file);
+
+        /// <summary>Starts the app and connects to the controller stand-in, up to the home page.</summary>
+        public static Phone.Phone Connect()
+        {
+            var phone = Start();
+            Assert.True(phone.WaitFor("Demo mode"), phone.Show());
+            phone.Do("tap Connect to a device");
+            Assert.True(phone.WaitFor("VSD+ 0001"), phone.Show());
+            phone.Do("tap VSD+ 0001");
+            Assert.True(phone.WaitFor("Next service", 30), phone.Show());
+            return phone;
+        }
     }
 
     public class StartTests
