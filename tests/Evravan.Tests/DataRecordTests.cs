@@ -18,20 +18,6 @@ namespace Evravan.Tests
     /// </summary>
     public class DataRecordTests
     {
-        /// <summary>
-        /// Stands in for the language texts (asset files): every text is its key.
-        /// </summary>
-        private class KeyTexts : ILanguageService
-        {
-            public string GetUI(string key, params object[] args) => key;
-            public string GetProtocol(string key, params object[] args) => key;
-            public string GetParamterName(Parameter parameter) => parameter.UsrName;
-            public WebViewSource GetImprint() => null;
-            public WebViewSource GetDataPrivacy() => null;
-            public SupportedLanguage SelectedLanguage { get; set; }
-            public Parameter Parameter257 { set { } }
-            public IObservable<SupportedLanguage> LanguageChanged => Observable.Never<SupportedLanguage>();
-        }
 
         /// <summary>
         /// Joined as CoreSetup registers them.

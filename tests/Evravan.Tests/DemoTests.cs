@@ -154,19 +154,6 @@ namespace Evravan.Tests
             Assert.Contains("Demo mode", phone.Show());
         }
 
-        /// <summary>Every text is its key.</summary>
-        private class KeyTexts : ILanguageService
-        {
-            public string GetUI(string key, params object[] args) => key;
-            public string GetProtocol(string key, params object[] args) => key;
-            public string GetParamterName(Parameter parameter) => parameter.UsrName;
-            public WebViewSource GetImprint() => null;
-            public WebViewSource GetDataPrivacy() => null;
-            public SupportedLanguage SelectedLanguage { get; set; }
-            public Parameter Parameter257 { set { } }
-            public IObservable<SupportedLanguage> LanguageChanged => Observable.Never<SupportedLanguage>();
-        }
-
         private class Calculator : ObriTiaProcessValueCalculatorService
         {
             public Calculator() : base(new KeyTexts())
