@@ -51,14 +51,16 @@ namespace Evravan.Tests
 
             Assert.True(phone.WaitFor("Name the data record"), phone.Show());
             Assert.Contains("VSD2401000123.vsdplus", phone.Show());
-            foreach (var bad in new[] { "a/b", "" })
-            {
-                phone.Do("type - " + bad);
-                Assert.True(phone.WaitFor("Invalid file name"), phone.Show());
-                Assert.Contains("[OK] (disabled)", phone.Show());
-                phone.Do("type - saved");
-                Assert.True(phone.WaitFor(() => !phone.Screen.Render().Contains("Invalid file name")), phone.Show());
-            }
+            phone.Do("type - ");
+            Assert.True(phone.WaitFor("Invalid file name"), phone.Show());
+            Assert.Contains("[OK] (disabled)", phone.Show());
+            phone.Do("type - saved");
+            // A name holding a character a file name may not hold goes back to the last good one.
+            phone.Do("type - a/b");
+            var screen = phone.Show();
+            Assert.Contains(": saved.vsdplus>", screen);
+            Assert.DoesNotContain("Invalid file name", screen);
+            Assert.DoesNotContain("[OK] (disabled)", screen);
             phone.Do("tap OK");
             Assert.True(phone.WaitFor("File saved"), phone.Show());
             Assert.True(File.Exists(Record("saved")));

@@ -88,12 +88,11 @@ namespace Evravan.Forms.Views
 
         /// <summary>
         /// Accepted text becomes both the working name and Result, so Result holds the bare name
-        /// without extension. The revert of a rejected text (its old text holds an invalid
-        /// character) is no new input and leaves the error shown.
+        /// without extension.
         /// </summary>
         void HandleValidInput(IObservable<(bool hasChanged, TextChangedEventArgs)> textChangeWhenFocusedObservable) =>
             textChangeWhenFocusedObservable
-                .Where(data => !data.hasChanged && (data.Item2.OldTextValue ?? "").IndexOfAny(Path.GetInvalidFileNameChars()) < 0)
+                .Where(data => !data.hasChanged)
                 .Select(data => data.Item2.NewTextValue)
                 .Subscribe(newValue =>
                 {
@@ -105,8 +104,8 @@ namespace Evravan.Forms.Views
 
         /// <summary>
         /// Rejected input is reverted by writing the old text back. That assignment raises
-        /// TextChanged again once this change is done; the valid handler lets that revert pass,
-        /// so the error stays shown and the confirm button disabled.
+        /// TextChanged again; the old text passes validation, so the valid handler then runs and
+        /// re-enables the confirm button.
         /// </summary>
         void HandleInvalidInput(IObservable<(bool hasChanged, TextChangedEventArgs)> textChangeWhenFocusedObservable) =>
             textChangeWhenFocusedObservable
