@@ -15,14 +15,18 @@ namespace Com.Jalvemex.Terminalio
         private readonly Dictionary<int, byte[]> _parameters = new Dictionary<int, byte[]>();
         private readonly Dictionary<int, byte[]> _hmiParameters = new Dictionary<int, byte[]>();
 
-        /// <summary>Error history: 20 entries, fehlercode 0 marks an empty one.</summary>
+        /// <summary>
+        /// Error history: 20 entries, newest first, fehlercode 0 marks an empty one. The errors the
+        /// controller starts with latched (3, 33) were written into it when they occurred.
+        /// </summary>
         private readonly byte[][] _errorHistory =
         {
+            ErrorEntry(33, 9_718_200, 48.5f, 42f, 565f, 4.6f, 2150f),
             ErrorEntry(12, 8_640_000, 43.5f, 42f, 560f, 4.7f, 150f),
             ErrorEntry(3, 5_184_000, 51f, 50f, 612f, 5.2f, 200f),
             ErrorEntry(27, 1_296_000, 38f, 30f, 548f, 3.9f, 100f),
             new byte[48], new byte[48], new byte[48], new byte[48], new byte[48], new byte[48], new byte[48], new byte[48],
-            new byte[48], new byte[48], new byte[48], new byte[48], new byte[48], new byte[48], new byte[48], new byte[48], new byte[48],
+            new byte[48], new byte[48], new byte[48], new byte[48], new byte[48], new byte[48], new byte[48], new byte[48],
         };
 
         /// <summary>
