@@ -44,7 +44,6 @@ namespace Evravan.Tests
             Assert.Contains("VSD+ 0001", phone.Show());
             Assert.Equal(540, progress.Count);
             Assert.Equal(1.0, progress.Last(), 3);
-            phone.OnMain(() => IoC.Get<IDriveControlService>().Device.Disconnect());
         }
 
         [Fact]

@@ -64,7 +64,6 @@ namespace Evravan.Tests
             phone.Do("tap OK");
             Assert.True(phone.WaitFor("File saved"), phone.Show());
             Assert.True(File.Exists(Record("saved")));
-            phone.OnMain(() => IoC.Get<IDriveControlService>().Device.Disconnect());
         }
 
         [Fact]
@@ -192,7 +191,6 @@ namespace Evravan.Tests
             Assert.Equal(1.0, progress.Last(), 3);
             Assert.True(phone.WaitFor("1930 h"), phone.Show());
             Assert.Equal(4000f, phone.OnMain(() => IoC.Get<IDriveControlTwin>().GetTwinData().Parameter.Single(p => p.Index == 152).ValueAct));
-            phone.OnMain(() => IoC.Get<IDriveControlService>().Device.Disconnect());
         }
 
         [Fact]

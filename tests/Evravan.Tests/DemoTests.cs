@@ -53,15 +53,10 @@ namespace Evravan.Tests
         {
             var phone = StartDemo();
 
-            Assert.True(phone.WaitFor("Start/stop\n  * 1".Replace("\n", Environment.NewLine)), phone.Show());
-            var home = phone.Show();
-            Assert.Contains("== Home ==", home);
-            Assert.Contains("Demo device", home);
             // 6 V in 0..100 % onto 0..10 bar; 4 V onto 0..16 bar; 2150 W; 7452000 s; 3000 h - 2070 h.
-            foreach (var value in new[] { "6.00 bar", "1210 rpm", "2.15 kW", "6.40 bar", "2070 h", "930 h", "Running" })
-            {
-                Assert.Contains(value, home);
-            }
+            var values = new[] { "== Home ==", "Demo device", "6.00 bar", "1210 rpm", "2.15 kW", "6.40 bar", "2070 h", "930 h", "Start/stop\n  * 1".Replace("\n", Environment.NewLine), "Running" };
+            // Each row shows its value once the stream it comes from has given one.
+            Assert.True(phone.WaitFor(() => values.All(phone.Screen.Render().Contains)), phone.Show());
         }
 
         [Fact]

@@ -72,9 +72,6 @@ namespace Evravan.Tests
             Assert.True(phone.WaitFor(shown, 15), phone.Show());
         }
 
-        private static void Disconnect(Phone.Phone phone) =>
-            phone.OnMain(() => IoC.Get<IDriveControlService>().Device.Disconnect());
-
         /// <summary>The line shown after the one that is TITLE (a row's value).</summary>
         private static string ValueOf(string screen, string title)
         {
@@ -112,7 +109,6 @@ namespace Evravan.Tests
                 Assert.True(phone.WaitFor(() => log.Count("table 169 = 00-00-00-00") == 2), phone.Show());
                 Assert.True(log.Has("table 169 = 01-00-00-00"));
                 Assert.True(Enabled(phone, "Stop"), phone.Show());
-                Disconnect(phone);
             }
         }
 
@@ -141,7 +137,6 @@ namespace Evravan.Tests
                     Assert.True(log.Has("table 133 = 01"));
                     Assert.True(Shows(phone, "Status", "Running"), phone.Show());
                     Assert.Contains("[Confirm errors] (disabled)", phone.Show());
-                    Disconnect(phone);
                 }
             }
             finally
@@ -167,7 +162,6 @@ namespace Evravan.Tests
                 Assert.True(log.Has("parameter 0 (Min frequency) = 25 (default 20)"));
                 var readBack = phone.OnMain(() => IoC.Get<IDriveControlService>().GetParameter(0)).GetAwaiter().GetResult();
                 Assert.Equal(25f, readBack.ValueAct);
-                Disconnect(phone);
             }
         }
 
@@ -209,7 +203,6 @@ namespace Evravan.Tests
                 Assert.Null(phone.Do("tap Stop"));
                 Assert.True(phone.WaitFor(() => log.Has("table 186 = 5E-04-00-00")), phone.Show());
                 phone.OnMain(ControlPageViewModel.Reset);
-                Disconnect(phone);
             }
         }
 
@@ -246,7 +239,6 @@ namespace Evravan.Tests
                 Assert.Null(phone.Do("tap Finish"));
 
                 Assert.True(phone.WaitFor("Next service"), phone.Show());
-                Disconnect(phone);
             }
         }
 
@@ -280,7 +272,6 @@ namespace Evravan.Tests
                     var selfCom = states.IndexOf(MachineState.self_comissioning);
                     Assert.True(selfCom >= 0 && states.Skip(selfCom).Contains(MachineState.betrieb), string.Join(",", states));
                 }
-                Disconnect(phone);
             }
         }
 
@@ -304,7 +295,6 @@ namespace Evravan.Tests
             phone.OnMain(() => IoC.Get<IDriveControlTwin>().SetSpsInput1(1)).GetAwaiter().GetResult();
 
             Assert.True(Shows(phone, "Status", "Running"), phone.Show());
-            Disconnect(phone);
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using Evravan.Forms;
 using Evravan.Forms.Services;
 using Evravan.Phone;
@@ -22,7 +23,22 @@ namespace Evravan.Tests
             Environment.SetEnvironmentVariable("EVRAVAN_EXTERNAL_FILES", Path.Combine(Files, "external"));
         }
 
-        public static Phone.Phone Start(string file = null) => Phone.Phone.Start(file);
+        /// <summary>
+        /// Starts the app afresh. The app a test before left running is first brought to rest as
+        /// Close connection leaves it: all its pages closed, which ends their polls and
+        /// subscriptions, and the device let go; only then does the new start begin.
+        /// </summary>
+        public static Phone.Phone Start(string file = null)
+        {
+            if (Screen.Page != null)
+            {
+                var running = new Phone.Phone();
+                running.OnMain(() => IoC.Get<ICustomNavigationService>().ClearStackAndNavigateAsync("StartPage"));
+                running.OnMain(() => IoC.Get<IDriveControlService>().Device?.Disconnect() ?? Task.CompletedTask).GetAwaiter().GetResult();
+                Assert.True(running.WaitFor(() => IoC.Get<IDriveControlService>().Device?.IsConnected != true), running.Show());
+            }
+            return Phone.Phone.Start(file);
+        }
 
         /// <summary>Starts the app and connects to the controller stand-in, up to the home page.</summary>
         public static Phone.Phone Connect()
