@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading.Tasks;
 using Evravan.Forms;
 using Evravan.Forms.Services;
 using Evravan.Phone;
@@ -34,7 +33,7 @@ namespace Evravan.Tests
             {
                 var running = new Phone.Phone();
                 running.OnMain(() => IoC.Get<ICustomNavigationService>().ClearStackAndNavigateAsync("StartPage"));
-                running.OnMain(() => IoC.Get<IDriveControlService>().Device?.Disconnect() ?? Task.CompletedTask).GetAwaiter().GetResult();
+                running.OnMain(() => IoC.Get<IDriveControlService>().Device?.Disconnect());
                 Assert.True(running.WaitFor(() => IoC.Get<IDriveControlService>().Device?.IsConnected != true), running.Show());
             }
             return Phone.Phone.Start(file);
