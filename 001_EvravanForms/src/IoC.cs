@@ -210,9 +210,8 @@ namespace Evravan.Forms
         }
 
         /// <summary>
-        /// Lazy singletons replace any earlier entry but, unlike the instance overload, do not
-        /// notify OnResolve waiters, so a waiter for this type stays pending until another
-        /// registration raises it.
+        /// Lazy singletons replace any earlier entry and, like the instance overload, notify
+        /// OnResolve waiters.
         /// </summary>
         public IContainerRegistry RegisterSingleton(Type interfaceType, Func<object> lazyConstructor)
         {
@@ -224,6 +223,7 @@ namespace Evravan.Forms
             {
                 _singletons.Add(interfaceType, (Func<object>)lazyConstructor);
             }
+            RaiseRegisteredType(interfaceType);
             return this;
         }
 

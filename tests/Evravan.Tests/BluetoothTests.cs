@@ -26,6 +26,9 @@ namespace Evravan.Tests
         private static readonly byte[] MachineState3WrongCheck = { 0x01, 0x03, 0x04, 0x03, 0x01, 0x01, 0x02, 0x08, 0x00 };
         // Device error 0x06 (login): 06 00 06.
         private static readonly byte[] LoginError = { 0x02, 0x06, 0x02, 0x06, 0x00 };
+        // A bare acknowledgement (00 00 00) and a one-byte reply 0x00 (00 01 00 01).
+        private static readonly byte[] EmptyAck = { 0x01, 0x01, 0x01, 0x01, 0x00 };
+        private static readonly byte[] ZeroByte = { 0x01, 0x02, 0x01, 0x02, 0x01, 0x00 };
 
         [Fact]
         public void Connect_reads_the_whole_controller_and_shows_its_values_at_home()
@@ -92,6 +95,20 @@ namespace Evravan.Tests
             Assert.Equal(0x06, error.SpfError);
         }
 
+        [Fact]
+        public async Task Writes_answered_by_an_error_or_a_wrong_reply_fail_and_still_log_out()
+        {
+            Assert.False(await Service(EmptyAck).SetParameter(new Parameter(new byte[60])));
+            Assert.False(await Service(ZeroByte).SetParameter(new Parameter(new byte[60])));
+
+            var sps = Service(LoginError);
+            Assert.False(await sps.SetSpsInput1(1));
+            Assert.Equal(3, ((ReplyingDevice)sps.Device).Sent);
+            var control = Service(LoginError);
+            Assert.False(await control.SetBusControlWord(BusControlWord.Stop));
+            Assert.Equal(3, ((ReplyingDevice)control.Device).Sent);
+        }
+
         private static DriveControlService Service(byte[] reply) =>
             new DriveControlService(new DroidTelegramService(), NullLogger.Instance) { Device = new ReplyingDevice(reply) };
 
@@ -115,8 +132,11 @@ namespace Evravan.Tests
                 remove { }
             }
 
+            public int Sent { get; private set; }
+
             public Task Send(byte[] buffer, int offset, int count)
             {
+                Sent++;
                 DataTransmitted?.Invoke(this, EventArgs.Empty);
                 DataReceived?.Invoke(this, _reply);
                 return Task.CompletedTask;

@@ -5,13 +5,14 @@ using System.Text;
 using Evravan.Forms;
 using Evravan.Forms.Models;
 using Evravan.Forms.Services;
+using Evravan.Forms.Utils;
 using Xunit;
 
 namespace Evravan.Tests
 {
     /// <summary>
-    /// Rules the jobs rest on: the app's IoC container, a parameter record parsed from device
-    /// bytes and the language-file parser.
+    /// Rules the jobs rest on: the app's IoC container, records parsed from device bytes, number
+    /// truncation and the language-file parser.
     /// </summary>
     public class CoreRulesTests
     {
@@ -53,13 +54,16 @@ namespace Evravan.Tests
         }
 
         [Fact]
-        public void IoC_named_waiter_gets_the_registration_that_arrives_later()
+        public void IoC_waiters_get_the_registration_that_arrives_later()
         {
             var ioc = new IoC();
-            object got = null;
+            object got = null, singleton = null;
             ioc.OnResolve(typeof(object), "Later").Subscribe(x => got = x);
+            ioc.OnResolve(typeof(IThing)).Subscribe(x => singleton = x);
             ioc.Register(typeof(object), typeof(Thing), "Later");
+            ioc.RegisterSingleton(typeof(IThing), typeof(Thing));
             Assert.IsType<Thing>(got);
+            Assert.IsType<Thing>(singleton);
         }
 
         [Fact]
@@ -88,6 +92,27 @@ namespace Evravan.Tests
             Assert.Throws<ArgumentOutOfRangeException>(() => new Parameter(new byte[59]));
         }
 
+        [Fact]
+        public void Device_info_and_error_flags_are_decoded_from_their_own_bytes()
+        {
+            var block = new byte[35];
+            block[3] = 0x01; block[4] = 0x02; // hardware version at offset 3
+            Encoding.ASCII.GetBytes("VSD2401000123").CopyTo(block, 3 + 11);
+
+            var eol = new EOLdata(block, 3);
+            var errors = new TErrorL(new byte[] { 0, 0x10, 0x20 }); // version error; pull-out
+
+            Assert.Equal(("0102", "VSD2401000123"), (eol.hw_stand_string, eol.serial_nummer_string));
+            Assert.Equal((true, false, true, false), (errors.versions_fehler, errors.ramp, errors.pull_out, errors.generic));
+        }
+
+        [Fact]
+        public void Truncation_cuts_towards_zero_and_keeps_a_value_that_fits()
+        {
+            Assert.Equal((1.23m, -1.23m), (1.239m.TruncateDecimalPlaces(2), (-1.239m).TruncateDecimalPlaces(2)));
+            Assert.Equal((1234.0, 1.23, -1.23), (1234.1.TruncateDoublePlaces(0), 1.23.TruncateDoublePlaces(2), (-1.239).TruncateDoublePlaces(2)));
+        }
+
         private class Constants : CoreConstants
         {
         }
@@ -99,6 +124,8 @@ namespace Evravan.Tests
                        "title\t\t\tHello\\nWorld\tHallo\t\t\t\t\t\t\t\n" +
                        "parameter\t12\t\tSpeed\tDrehzahl\t\t\t\t\t\t\t\n" +
                        "pvalue\t5\t0\tOff\tAus\t\t\t\t\t\t\t\n" +
+                       "pvalue\t50\t0\tStop\tHalt\t\t\t\t\t\t\t\n" +
+                       "pvalue\t60\t0\tRun\tLauf\t\t\t\t\t\t\t\n" +
                        "copypvalues\t6\t5\t\t\t\t\t\t\t\t\t\n";
             var parser = new LangFileDeserializerService(new Constants());
 
@@ -110,6 +137,7 @@ namespace Evravan.Tests
             Assert.Equal("Drehzahl", de["parameter_12"]);
             Assert.Equal("Aus", de["pvalue_5_0"]);
             Assert.Equal("Aus", de["pvalue_6_0"]);
+            Assert.Equal("Lauf", de["pvalue_60_0"]);
         }
     }
 }

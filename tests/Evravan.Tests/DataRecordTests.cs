@@ -34,7 +34,7 @@ namespace Evravan.Tests
             ApplType = ApplType.ALPHA,
             MachineState = MachineState.betrieb,
             CurrentErrors = new List<CurrentError>(),
-            LatchErrors = new List<CurrentError>(),
+            LatchErrors = ErrorList.GetErrors(ErrorType.LE, 0x80000000).ToList(),
             EOLdata = new EOLdata
             {
                 hw_stand_string = "0102", sw_stand_string = "03.04", para_stand_string = "05.06",
@@ -76,10 +76,22 @@ namespace Evravan.Tests
             Assert.Equivalent(written.EOLdata, read.EOLdata);
             Assert.Equivalent(written.OperatingData, read.OperatingData);
             Assert.Equivalent(written.ErrorInfo, read.ErrorInfo);
+            Assert.Equal(new uint[] { 63 }, read.LatchErrors.Select(e => e.ErrorNr));
             Assert.Equal(
                 written.Parameter.Select(p => (p.Index, p.Group, p.Ucsel, p.GroupIndex, p.PwlRd, p.PwlWr, p.Status, p.DefName, p.UsrName, p.PhyUnit, p.LimitLo, p.LimitHi, p.ValueDef, p.ValueAct)),
                 read.Parameter.Select(p => (p.Index, p.Group, p.Ucsel, p.GroupIndex, p.PwlRd, p.PwlWr, p.Status, p.DefName, p.UsrName, p.PhyUnit, p.LimitLo, p.LimitHi, p.ValueDef, p.ValueAct)));
             Assert.Equal("SN-4711", files.Filename("SN-4711\0\0"));
+        }
+
+        [Fact]
+        public async Task Live_readings_are_written_without_custom_operating_data()
+        {
+            var twin = CreateTwin();
+            twin.DataFromPs = new DataFromPs { f_act_f = 42f };
+            twin.Parameter = Enumerable.Range(0, 327).Select(i => new Parameter { Index = (ushort)i }).ToList();
+
+            using (var stream = await CreateFileService().CreateStream(twin))
+                Assert.True(stream.Length > 0);
         }
 
         [Fact]

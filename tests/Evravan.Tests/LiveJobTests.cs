@@ -2,15 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Evravan.Forms;
+using Evravan.Forms.Exceptions;
 using Evravan.Forms.Models;
 using Evravan.Forms.Services;
 using Evravan.Forms.ViewModels;
 using Evravan.Forms.ViewModels.Models;
+using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
 
 namespace Evravan.Tests
@@ -295,6 +299,56 @@ namespace Evravan.Tests
             phone.OnMain(() => IoC.Get<IDriveControlTwin>().SetSpsInput1(1)).GetAwaiter().GetResult();
 
             Assert.True(Shows(phone, "Status", "Running"), phone.Show());
+        }
+
+        /// <summary>
+        /// The twin's polls over a drive whose first machine-state read fails with a device error
+        /// and whose mains time counts on between reads; the interval ticks are the test's.
+        /// </summary>
+        public class TwinPolls
+        {
+            public class Drive : DispatchProxy
+            {
+                private int _machineStateReads, _operatingDataReads;
+
+                protected override object Invoke(MethodInfo targetMethod, object[] args)
+                {
+                    var type = targetMethod.ReturnType.GetGenericArguments()[0];
+                    object value = type.IsValueType ? Activator.CreateInstance(type) : null;
+                    if (targetMethod.Name == "GetHmiParameter")
+                        value = new Parameter { UsrName = "VSD+" };
+                    else if (targetMethod.Name == "GetMachineState" && _machineStateReads++ == 0)
+                        return Task.FromException<MachineState>(new SpfErrorException(0x01));
+                    else if (targetMethod.Name == "GetDeviceInfosOperatingData")
+                        value = new OperatingData { netz_betriebs_zeit = 1000u * (uint)++_operatingDataReads };
+                    return typeof(Task).GetMethod(nameof(Task.FromResult)).MakeGenericMethod(type).Invoke(null, new[] { value });
+                }
+            }
+
+            private class Ticks : IIntervalService
+            {
+                public readonly Subject<long> Subject = new Subject<long>();
+                public IObservable<long> Interval(TimeSpan timeSpan) => Subject;
+            }
+
+            [Fact]
+            public void A_failed_read_leaves_the_polls_running_and_mains_time_follows_the_latest_read()
+            {
+                TestPhone.Start(); // the app's schedulers and constants
+                var ticks = new Ticks();
+                var twin = new DriveControlTwin(NullLogger.Instance, DispatchProxy.Create<IDriveControlService, Drive>(), ticks, IoC.Get<IConstants>());
+                twin.ReadAllData().Wait();
+
+                Assert.Equal(MachineState.betrieb, twin.MachineStateObservable.FirstAsync().Timeout(TimeSpan.FromSeconds(5)).Wait());
+                var mains = new List<long>();
+                using (twin.ZeitAmNetz.Subscribe(mains.Add))
+                {
+                    ticks.Subject.OnNext(0);
+                    twin.OperatingData.Wait();
+                    ticks.Subject.OnNext(1);
+                }
+                Assert.InRange(mains.Last(), 2000, 2002);
+            }
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text;
 
 namespace Evravan.Forms.Models
@@ -71,9 +72,8 @@ namespace Evravan.Forms.Models
         /// </summary>
         public EOLdata(byte[] data, int startIndex = 0)
         {
-            // The string forms below index _data from 0, so they match the typed fields only when
-            // startIndex is 0.
-            _data = data;
+            // The string forms below index _data from 0, so it holds the block from startIndex on.
+            _data = data.Skip(startIndex).Take(32).ToArray();
 
             DataReader reader = ParsingUtils.GetReader(data, startIndex, 32);
 

@@ -209,12 +209,18 @@ namespace Evravan.Forms.Services
 
             var byteData = BitConverter.GetBytes(data);
             var telegram = _telegramService.CreateWRTableTelegram(169, byteData);
-            // The write is bracketed by Login and Logout. An exception from Send skips the Logout,
-            // and the reply is not inspected.
+            // The write is bracketed by Login and Logout, also when Send throws; a drive error
+            // reply counts as failure.
             await Login();
-            var response = await Send(telegram);
-            await Logout();
-            return true;
+            try
+            {
+                var response = await Send(telegram);
+                return !HasError(response);
+            }
+            finally
+            {
+                await Logout();
+            }
         }
 
         public async Task<float> GetSpsInput2()
@@ -389,9 +395,8 @@ namespace Evravan.Forms.Services
             var telegram = _telegramService.CreateWRRDTableTelegram(tabIndex: 9, data: data);
             _logger.LogInformation(telegram.Item2.ToDebugString(telegram.Item1));
             var response = await Send(telegram);
-            // Returns false only when the reply is not one byte and its first byte is not 0x09. An
-            // empty reply would throw on response[0].
-            if (response.Length != 1 && response[0] != 0x09) return false;
+            // Returns false unless the reply is the single byte 0x09.
+            if (response.Length != 1 || response[0] != 0x09) return false;
             return true;
         }
 
@@ -418,8 +423,15 @@ namespace Evravan.Forms.Services
             var controlWord = GetControlWord(word);
             var telegram =
                 _telegramService.CreateWRTableTelegram(tabIndex: 186, data: BitConverter.GetBytes(controlWord));
-            var response = await Send(telegram);
-            return true;
+            try
+            {
+                var response = await Send(telegram);
+                return !HasError(response);
+            }
+            finally
+            {
+                await Logout();
+            }
         }
 
         #endregion

@@ -282,11 +282,11 @@ namespace Evravan.Forms.Services
 
         private IObservable<long> CreateZeitAmNetz()
         {
-            // Ticks once per second, but only after the first non-null operating data; Take(1)
-            // keeps that first value for every tick.
+            // Ticks once per second, but only after the first non-null operating data; each tick
+            // uses the latest operating data, whose read time CalculateZeitAmNetz counts from.
             return _intervalService
                 .Interval(FromSeconds(1))
-                .CombineLatest(_operatingDataSubject.WhereNotNull().Take(1), (_, oData) => oData)
+                .CombineLatest(_operatingDataSubject.WhereNotNull(), (_, oData) => oData)
                 .Select(CalculateZeitAmNetz)
                 .Publish()
                 .RefCount();
@@ -656,8 +656,7 @@ namespace Evravan.Forms.Services
 
         /// <summary>
         /// Only SpfErrorException is caught; any other exception aborts ReadData. A caught error is
-        /// forwarded with OnError, which ends that subject; after that, reading its Value throws,
-        /// which is why GetTwinData reads values through TryGetValue.
+        /// logged and the subject keeps its last value, so its polls go on.
         /// </summary>
         private async Task ReadSafeNext<T>(IObserver<T> subj, Func<Task<T>> asyncFunc)
         {
@@ -668,7 +667,6 @@ namespace Evravan.Forms.Services
             catch (SpfErrorException e)
             {
                 _logger.LogError(e, "Error while reading safley");
-                subj.OnError(e);
             }
         }
         

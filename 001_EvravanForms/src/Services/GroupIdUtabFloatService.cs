@@ -34,10 +34,11 @@ namespace Evravan.Forms.Services
                     GetPropertiesUtabFloat("actvalue_4Ch", twinData.DataFromPs.igbt_temp, "°C", 2, twinData.Parameter[309].GroupIndex, twinData.Parameter[310].LimitLo.ToString(CultureInfo.InvariantCulture), twinData.Parameter[309].LimitHi.ToString(CultureInfo.InvariantCulture))));
                 elements.Add(CreateParameter("#0006004d",
                     GetPropertiesUtabFloat("actvalue_4Dh", twinData.DataFromPs.ud, "V", 2, 1, null, null)));
-                // Reads CustomOperatingData inside the DataFromPs check, so it throws if
-                // DataFromPs is set but CustomOperatingData is null.
-                elements.Add(CreateParameter("#0006004e",
-                    GetPropertiesUtabFloat("actvalue_4Eh", twinData.CustomOperatingData.f_soll, "Hz", 2, 1, null, null)));
+                // The set frequency comes from CustomOperatingData, so its entry is missing when
+                // that is absent.
+                if (twinData.CustomOperatingData != null)
+                    elements.Add(CreateParameter("#0006004e",
+                        GetPropertiesUtabFloat("actvalue_4Eh", twinData.CustomOperatingData.f_soll, "Hz", 2, 1, null, null)));
                 elements.Add(CreateParameter("#00060060",
                     GetPropertiesUtabFloat("actvalue_60h", twinData.DataFromPs.un, "V", 2, 1, null, null)));
                 elements.Add(CreateParameter("#00060061",

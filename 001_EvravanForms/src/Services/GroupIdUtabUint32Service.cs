@@ -63,35 +63,34 @@ namespace Evravan.Forms.Services
             return result;
         }
 
-        private static int GetCurrentApplError(TwinData twinData)
+        private static uint GetCurrentApplError(TwinData twinData)
         {
             return GetError(twinData.CurrentErrors, ErrorType.Appl);
         }
 
-        private static int GetCurrentLeError(TwinData twinData)
+        private static uint GetCurrentLeError(TwinData twinData)
         {
             return GetError(twinData.CurrentErrors, ErrorType.LE);
         }
 
-        private static int GetLatchApplError(TwinData twinData)
+        private static uint GetLatchApplError(TwinData twinData)
         {
             return GetError(twinData.LatchErrors, ErrorType.Appl);
         }
 
-        private static int GetLatchLeError(TwinData twinData)
+        private static uint GetLatchLeError(TwinData twinData)
         {
             return GetError(twinData.LatchErrors, ErrorType.LE);
         }
 
         /// <summary>
         /// ORs together the bit codes of all errors of one type, e.g. codes 1 and 4 give 5.
-        /// Convert.ToInt32 throws if the combined mask is larger than int.MaxValue.
         /// </summary>
-        private static int GetError(IEnumerable<CurrentError> erros, ErrorType errorType)
+        private static uint GetError(IEnumerable<CurrentError> erros, ErrorType errorType)
         {
             ulong errorBitCode = 0;
             erros.Where(x => x.ErrorType == errorType).Select(x => x.BitCode).ForEach(x => errorBitCode |= x);
-            return System.Convert.ToInt32(errorBitCode);
+            return System.Convert.ToUInt32(errorBitCode);
         }
 
         /// <summary>

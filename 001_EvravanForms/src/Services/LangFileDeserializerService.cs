@@ -40,13 +40,13 @@ namespace Evravan.Forms.Services
                     string key = csv.GetField(0);
                     string id = csv.GetField(1);
                     string value = csv.GetField(2);
-                    // A "copypvalues" row copies every entry keyed "pvalue_<value>..." to the same
-                    // key with "pvalue_<id>", so the rows it copies from must come earlier in the
+                    // A "copypvalues" row copies every entry keyed "pvalue_<value>_..." to the same
+                    // key with "pvalue_<id>_", so the rows it copies from must come earlier in the
                     // file.
                     if (key == "copypvalues")
                     {
-                        dic.Where(x => x.Key.StartsWith("pvalue_" + value, StringComparison.InvariantCulture))
-                        .Select(x => (x.Key.Replace("pvalue_" + value, "pvalue_" + id), x.Value))
+                        dic.Where(x => x.Key.StartsWith("pvalue_" + value + "_", StringComparison.InvariantCulture))
+                        .Select(x => (x.Key.Replace("pvalue_" + value + "_", "pvalue_" + id + "_"), x.Value))
                         .ToList().ForEach(x => dic.Add(x.Item1, x.Item2));
                     }
                     else
