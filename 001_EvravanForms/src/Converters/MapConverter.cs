@@ -92,8 +92,8 @@ namespace Evravan.Forms.Converters
 
         /// <summary>
         /// Parses mapped text for the target type. For Color, "#RRGGBB" is parsed as hex and any
-        /// other text is read as a key into the application resources. Unlisted types receive the
-        /// string unchanged.
+        /// other text is read as a key into the application resources. Decimal numbers are written
+        /// with a point, whatever the device's culture. Unlisted types receive the string unchanged.
         /// </summary>
         private object ConvertToType(string value, Type type)
         {
@@ -108,7 +108,7 @@ namespace Evravan.Forms.Converters
                 return Enum.Parse(type, value);
 
             if (type == typeof(GridLength))
-                return new GridLength(double.Parse(value));
+                return new GridLength(double.Parse(value, CultureInfo.InvariantCulture));
 
             if (type.IsValueType)
             {
@@ -120,8 +120,8 @@ namespace Evravan.Forms.Converters
                 if (type == typeof(uint)) return uint.Parse(value);
                 if (type == typeof(long)) return long.Parse(value);
                 if (type == typeof(ulong)) return ulong.Parse(value);
-                if (type == typeof(float)) return float.Parse(value);
-                if (type == typeof(double)) return double.Parse(value);
+                if (type == typeof(float)) return float.Parse(value, CultureInfo.InvariantCulture);
+                if (type == typeof(double)) return double.Parse(value, CultureInfo.InvariantCulture);
                 if (type == typeof(char)) return char.Parse(value);
             }
 

@@ -29,11 +29,11 @@ namespace Evravan.Forms.Converters
 
         /// <summary>
         /// Example: 3725 seconds gives 01:02:05. Hours are not wrapped at 24, so 90000 seconds
-        /// gives 25:00:00. Text that is not a number gives "00:00:00".
+        /// gives 25:00:00. No value, or text that is not a number, gives "00:00:00".
         /// </summary>
         public static string GetFormattedTimestamp(object value)
         {
-            var sstr = value.ToString();
+            var sstr = value?.ToString();
 
             if (!double.TryParse(sstr, out double seconds)) return "00:00:00";
 

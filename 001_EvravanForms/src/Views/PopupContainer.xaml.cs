@@ -6,7 +6,7 @@ using Evravan.Forms.Styles;
 
 namespace Evravan.Forms.Views
 {
-    [ContentProperty(nameof(DialogContentView))]
+    [ContentProperty(nameof(DialogContent))]
     public partial class PopupContainer : ContentView, IDisposable
     {
         /// <summary>
