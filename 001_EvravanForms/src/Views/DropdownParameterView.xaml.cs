@@ -1,10 +1,12 @@
 using System.Collections;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 using Evravan.Forms.Styles;
 
 namespace Evravan.Forms.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DropdownParameterView : ContentView
     {
         public static readonly BindableProperty TitleProperty = BindableProperty.Create(

@@ -6,6 +6,7 @@ using Evravan.Forms.Styles;
 
 namespace Evravan.Forms.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     [ContentProperty(nameof(DialogContent))]
     public partial class PopupContainer : ContentView, IDisposable
     {

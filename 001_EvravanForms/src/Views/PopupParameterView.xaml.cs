@@ -1,8 +1,10 @@
 using System.Windows.Input;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace Evravan.Forms.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PopupParameterView : ContentView
     {
         public static readonly BindableProperty ValueProperty = BindableProperty.Create(

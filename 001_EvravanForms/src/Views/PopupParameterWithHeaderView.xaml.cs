@@ -4,6 +4,7 @@ using Xamarin.Forms.Xaml;
 
 namespace Evravan.Forms.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PopupParameterWithHeaderView: ContentView
     {
         /// <summary>

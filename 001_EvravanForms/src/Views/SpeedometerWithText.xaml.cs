@@ -1,8 +1,10 @@
 using System;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace Evravan.Forms.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SpeedometerWithText : ContentView
     {
         public static readonly BindableProperty UnitProperty = BindableProperty.Create(

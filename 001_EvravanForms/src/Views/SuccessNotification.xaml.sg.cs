@@ -1,6 +1,8 @@
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace Evravan.Forms.Views {
+	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SuccessNotification : global::Xamarin.Forms.ContentView, global::Evravan.Forms.Views.INotificationView  {
 		public SuccessNotification() {
 			// This must run before any property is set. The changed callbacks below write to
