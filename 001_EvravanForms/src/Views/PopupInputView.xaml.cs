@@ -6,6 +6,7 @@ using System.Reactive.Linq;
 using System.Windows.Input;
 
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 using Evravan.Forms.Effects;
 using Evravan.Forms.Styles;
@@ -13,6 +14,7 @@ using Evravan.Forms.Utils;
 
 namespace Evravan.Forms.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PopupInputView : PopupContainer
     {
         string _fileName;
