@@ -7,7 +7,9 @@ namespace Com.Jalvemex.Terminalio
     /// <summary>
     /// States as the library reports them: 0 disconnected, 1 connecting, 2 connected,
     /// 3 disconnecting. The connection starts connecting and is reported connected on the main
-    /// loop; each transmitted telegram is answered there by the controller behind it.
+    /// loop; each transmitted telegram is answered there by the controller behind it. With the
+    /// environment variable EVRAVAN_CONTROLLER_UNREACHABLE set the controller is out of reach and
+    /// the connection stays connecting.
     /// </summary>
     public sealed class TIOConnection : Java.Lang.Object, ITIOConnection
     {
@@ -22,7 +24,7 @@ namespace Com.Jalvemex.Terminalio
             ConnectionState = 1;
             _mainLoop.Post(() =>
             {
-                if (ConnectionState != 1)
+                if (ConnectionState != 1 || System.Environment.GetEnvironmentVariable("EVRAVAN_CONTROLLER_UNREACHABLE") != null)
                 {
                     return;
                 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Evravan.Forms;
 using Evravan.Forms.Droid.Services;
@@ -69,6 +70,46 @@ namespace Evravan.Tests
             {
                 Environment.SetEnvironmentVariable("EVRAVAN_CONTROLLER_NAME", null);
             }
+        }
+
+        [Fact]
+        public async Task Connect_to_a_controller_out_of_reach_gives_false_once_its_time_is_up()
+        {
+            Environment.SetEnvironmentVariable("EVRAVAN_CONTROLLER_UNREACHABLE", "1");
+            try
+            {
+                var phone = TestPhone.Start();
+                var device = Found(phone);
+
+                var connected = phone.OnMain(() => device.Connect(TimeSpan.FromSeconds(1)));
+
+                Assert.False(await connected.WaitAsync(TimeSpan.FromSeconds(10)));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("EVRAVAN_CONTROLLER_UNREACHABLE", null);
+            }
+        }
+
+        [Fact]
+        public async Task Connect_again_while_connecting_lets_the_first_attempt_go_and_it_gives_false()
+        {
+            var phone = TestPhone.Start();
+            var device = Found(phone);
+
+            var attempts = phone.OnMain(() => new[] { device.Connect(TimeSpan.FromSeconds(1)), device.Connect(TimeSpan.FromSeconds(1)) });
+
+            Assert.Equal(new[] { false, true }, await Task.WhenAll(attempts).WaitAsync(TimeSpan.FromSeconds(10)));
+            await phone.OnMain(() => device.Disconnect());
+        }
+
+        /// <summary>The first device a scan finds, as the device list gets it.</summary>
+        private static IBluetoothDevice Found(Phone.Phone phone)
+        {
+            IBluetoothDevice device = null;
+            phone.OnMain(() => IoC.Get<IBluetoothService>().ListBluetoothDevices().Take(1).Subscribe(d => device = d));
+            Assert.True(phone.WaitFor(() => device != null), phone.Show());
+            return device;
         }
 
         [Fact]

@@ -92,6 +92,11 @@ namespace Evravan.Forms.Droid.Bluetooth
 
             var tcs = new TaskCompletionSource<bool>();
             var cb = new ConnectionCallBack(tcs, RaiseConnectionPropChanged, this);
+            // A previous attempt that is still connecting or did not connect is let go before it
+            // is replaced, as its watchdog then leaves it alone.
+            _connection?.Cancel();
+            _connection?.Disconnect();
+            _connection?.Dispose();
             var conn = _bluetoothDevice.Connect(cb);
             // Stored before the callback can fire, so the watchdog below can tell whether this
             // attempt is still the current one.
@@ -110,10 +115,14 @@ namespace Evravan.Forms.Droid.Bluetooth
                         conn.Disconnect();
                         conn.Dispose();
 
-                        // The returned task stays incomplete after a timeout; TrySetResult is not
-                        // called here.
                         _connection = null;
                         RaiseConnectionPropChanged();
+                    }
+
+                    // An attempt that timed out or was replaced by a newer one returns false.
+                    if (_connection != conn)
+                    {
+                        tcs.TrySetResult(false);
                     }
                 });
 
