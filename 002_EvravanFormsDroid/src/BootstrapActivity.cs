@@ -223,12 +223,13 @@ namespace Evravan.Forms.Droid
 
         public async Task<bool> HasBluetoothPermission()
         {
-            // Both permissions are requested at the same time; the result is true only if both are
-            // granted.
-            var permissions = await Task.WhenAll(
-                this.RequestPermission("android.permission.BLUETOOTH_SCAN", "Manifest.Permission.BluetoothScan", (int)PermissionRequestId.BluetoothScan),
-                this.RequestPermission("android.permission.BLUETOOTH_CONNECT", "Manifest.Permission.BluetoothConnect", (int)PermissionRequestId.BluetoothConnect)
-            );
+            // The permissions are requested one after the other, as Android answers a request made
+            // while another is open with empty arrays; the result is true only if both are granted.
+            var permissions = new[]
+            {
+                await this.RequestPermission("android.permission.BLUETOOTH_SCAN", "Manifest.Permission.BluetoothScan", (int)PermissionRequestId.BluetoothScan),
+                await this.RequestPermission("android.permission.BLUETOOTH_CONNECT", "Manifest.Permission.BluetoothConnect", (int)PermissionRequestId.BluetoothConnect)
+            };
             return permissions.All(x => x);
         }
 

@@ -73,6 +73,25 @@ namespace Evravan.Tests
         }
 
         [Fact]
+        public void Find_devices_asks_for_the_missing_Bluetooth_permissions_and_then_scans()
+        {
+            Environment.SetEnvironmentVariable("EVRAVAN_PERMISSIONS_MISSING", "1");
+            try
+            {
+                var phone = TestPhone.Start();
+                Assert.True(phone.WaitFor("Demo mode"), phone.Show());
+
+                phone.Do("tap Connect to a device");
+
+                Assert.True(phone.WaitFor("VSD+ 0001"), phone.Show());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("EVRAVAN_PERMISSIONS_MISSING", null);
+            }
+        }
+
+        [Fact]
         public async Task Connect_to_a_controller_out_of_reach_gives_false_once_its_time_is_up()
         {
             Environment.SetEnvironmentVariable("EVRAVAN_CONTROLLER_UNREACHABLE", "1");

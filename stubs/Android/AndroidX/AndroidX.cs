@@ -1,4 +1,5 @@
-// Stand-in for AndroidX (AppCompat, Core, SplashScreen): every permission is granted, FileProvider Uris carry the file's path, the splash screen is a no-op.
+// Stand-in for AndroidX (AppCompat, Core, SplashScreen): every permission is granted, at once or (EVRAVAN_PERMISSIONS_MISSING) when asked for, FileProvider Uris carry the file's path, the splash screen is a no-op.
+using System.Collections.Generic;
 using System.Linq;
 using Android.App;
 using Android.Content;
@@ -17,15 +18,32 @@ namespace AndroidX.Core.App
 {
     public static class ActivityCompat
     {
+        private static bool _requesting;
+
+        /// <summary>The permissions the user has granted on request.</summary>
+        internal static readonly HashSet<string> Granted = new HashSet<string>();
+
         public static bool ShouldShowRequestPermissionRationale(Activity activity, string permission) => false;
 
         /// <summary>
-        /// The user grants every permission: the answer is posted back on the main loop.
+        /// The user grants every permission: the answer is posted back on the main loop. As on
+        /// Android, a request made while another is open is answered at once with empty arrays.
         /// </summary>
         public static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
         {
+            if (_requesting)
+            {
+                activity.OnRequestPermissionsResult(requestCode, new string[0], new Permission[0]);
+                return;
+            }
+            _requesting = true;
             var results = permissions.Select(x => Permission.Granted).ToArray();
-            new Handler(Looper.MainLooper).Post(() => activity.OnRequestPermissionsResult(requestCode, permissions, results));
+            new Handler(Looper.MainLooper).Post(() =>
+            {
+                _requesting = false;
+                Granted.UnionWith(permissions);
+                activity.OnRequestPermissionsResult(requestCode, permissions, results);
+            });
         }
     }
 }
@@ -34,7 +52,14 @@ namespace AndroidX.Core.Content
 {
     public static class ContextCompat
     {
-        public static Permission CheckSelfPermission(Context context, string permission) => Permission.Granted;
+        /// <summary>
+        /// With the environment variable EVRAVAN_PERMISSIONS_MISSING set a permission is granted
+        /// only once the app has asked for it.
+        /// </summary>
+        public static Permission CheckSelfPermission(Context context, string permission) =>
+            System.Environment.GetEnvironmentVariable("EVRAVAN_PERMISSIONS_MISSING") == null || App.ActivityCompat.Granted.Contains(permission)
+                ? Permission.Granted
+                : Permission.Denied;
 
         /// <summary>
         /// Drawables are only loaded by renderers, which the stand-in does not run.
