@@ -123,14 +123,23 @@ namespace Evravan.Forms.Droid
             OpenFile(clipDataItem.Uri);
         }
 
-        // async void: the caller does not wait for this, and an exception here is not seen by
-        // OnCreate.
+        // async void: the caller does not wait for this, so a file that cannot be opened is
+        // logged and reported here with the same error toast as a record that cannot be read.
         private async void OpenFile(Android.Net.Uri data)
         {
-            var stream = this.ContentResolver.OpenInputStream(data);
-            var inveorFile = IoC.Get<IInveorFileHelperService>();
-            var fileName = System.IO.Path.GetFileNameWithoutExtension(data.Path);
-            await inveorFile.HandleInveorFile(stream, fileName);
+            try
+            {
+                var stream = this.ContentResolver.OpenInputStream(data);
+                var inveorFile = IoC.Get<IInveorFileHelperService>();
+                var fileName = System.IO.Path.GetFileNameWithoutExtension(data.Path);
+                await inveorFile.HandleInveorFile(stream, fileName);
+            }
+            catch (Exception ex)
+            {
+                IoC.Get<Microsoft.Extensions.Logging.ILogger>().LogError(ex, "Can't open the shared file!");
+                var languageService = IoC.Get<ILanguageService>();
+                IoC.Get<IToastService>().CreateError(languageService.GetUI("Error_Title_Common"), languageService.GetUI("Error_File_Open_Common")).Show();
+            }
         }
 
         // Returns null when the device has no Bluetooth adapter; otherwise returns whether the

@@ -158,6 +158,18 @@ namespace Evravan.Tests
         }
 
         [Fact]
+        public void A_file_from_another_app_that_is_gone_shows_the_file_error_at_the_start()
+        {
+            var crashes = Phone.Phone.Crashes.Count;
+
+            var phone = TestPhone.Start(Record("gone"));
+
+            Assert.True(phone.WaitFor("The file could not be opened."), phone.Show());
+            Assert.Contains("Connect to a device", phone.Show());
+            Assert.Equal(crashes, Phone.Phone.Crashes.Count);
+        }
+
+        [Fact]
         public void Send_to_device_writes_the_records_writable_parameters_then_reads_the_controller()
         {
             var phone = SaveRecord("sent");
