@@ -81,7 +81,7 @@ namespace Evravan.Forms.Droid.CustomRenderer
         {
             // The file extension is stripped to get the drawable resource field name; an unknown
             // name makes GetField return null and the cast throws.
-            var resName = imagePath.Replace(System.IO.Path.GetExtension(imagePath), "");
+            var resName = System.IO.Path.ChangeExtension(imagePath, null);
 
             var drawableId = (int)typeof(Resource.Drawable).GetField(resName).GetValue(null);
             
