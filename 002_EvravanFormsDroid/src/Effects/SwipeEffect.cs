@@ -59,7 +59,9 @@ namespace Evravan.Forms.Droid.Effects
         private void Control_Touch(object sender, global::Android.Views.View.TouchEventArgs e)
         {
             _detector.OnTouchEvent(e.Event);
-            e.Handled = false;
+            // A view that is not clickable leaves the first event of a touch unhandled and then gets
+            // none of the rest, so that event is handled here for the detector to see the fling.
+            e.Handled = e.Event.Action == MotionEventActions.Down && !((global::Android.Views.View)sender).Clickable;
         }
     }
 }

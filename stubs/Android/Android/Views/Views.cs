@@ -56,6 +56,8 @@ namespace Android.Views
 
         public Drawable Background { get; set; }
 
+        public bool Clickable { get; set; }
+
         public TextAlignment TextAlignment { get; set; }
 
         /// <summary>
