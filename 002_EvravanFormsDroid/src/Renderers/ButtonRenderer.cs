@@ -77,7 +77,9 @@ namespace Evravan.Forms.Droid.Renderers
                 TextColor = button.HighlightTextColor
             };
             
-            // Touch is handled manually, so clicks are raised from the Up event below.
+            // Touch is handled manually, so clicks are raised from the Up event below. The handler
+            // is removed first, so a renderer reused for a new element adds it only once.
+            Control.Touch -= Control_Touch;
             Control.Touch += Control_Touch;
             
             UpdateColors();
