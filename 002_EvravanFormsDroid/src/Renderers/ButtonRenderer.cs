@@ -122,8 +122,16 @@ namespace Evravan.Forms.Droid.Renderers
                 case MotionEventActions.Up:
                     _isPressed = false;
                     UpdateColors();
-                    // The click is raised on release because this handler takes over the touch.
-                    Control.CallOnClick();
+                    // The click is raised on release because this handler takes over the touch, and
+                    // only when the release is on the button.
+                    if (e.Event.GetX() >= 0 && e.Event.GetX() < Control.Width &&
+                        e.Event.GetY() >= 0 && e.Event.GetY() < Control.Height)
+                        Control.CallOnClick();
+                    break;
+                case MotionEventActions.Cancel:
+                    // A parent such as a scroll view took over the touch: no release follows.
+                    _isPressed = false;
+                    UpdateColors();
                     break;
             }
         }

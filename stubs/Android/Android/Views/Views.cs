@@ -13,7 +13,8 @@ namespace Android.Views
     public enum MotionEventActions
     {
         Down = 0,
-        Up = 1
+        Up = 1,
+        Cancel = 3
     }
 
     [Flags]
@@ -57,6 +58,12 @@ namespace Android.Views
         public Drawable Background { get; set; }
 
         public bool Clickable { get; set; }
+
+        /// <summary>
+        /// The view is not laid out.
+        /// </summary>
+        public int Width => 0;
+        public int Height => 0;
 
         public TextAlignment TextAlignment { get; set; }
 
