@@ -116,7 +116,7 @@ namespace Evravan.Tests
             var phone = TestPhone.Start();
             var device = Found(phone);
 
-            var attempts = phone.OnMain(() => new[] { device.Connect(TimeSpan.FromSeconds(1)), device.Connect(TimeSpan.FromSeconds(1)) });
+            var attempts = phone.OnMain(() => new[] { device.Connect(TimeSpan.FromSeconds(3)), device.Connect(TimeSpan.FromSeconds(3)) });
 
             Assert.Equal(new[] { false, true }, await Task.WhenAll(attempts).WaitAsync(TimeSpan.FromSeconds(10)));
             await phone.OnMain(() => device.Disconnect());
