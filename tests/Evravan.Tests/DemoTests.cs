@@ -251,6 +251,22 @@ namespace Evravan.Tests
         }
 
         [Fact]
+        public void Errors_are_listed_and_can_be_confirmed_when_the_history_is_empty()
+        {
+            var phone = StartDemo();
+            Change(phone, data =>
+            {
+                data.LatchErrors = ErrorList.GetErrors(ErrorType.Appl, 0x4).ToList();
+                data.ErrorInfo = new List<ErrorInfo>();
+            });
+
+            Open(phone, "Errors");
+
+            Assert.True(phone.WaitFor("Error 3"), phone.Show());
+            Assert.True(phone.WaitFor("[Confirm errors]" + Environment.NewLine), phone.Show());
+        }
+
+        [Fact]
         public void Errors_can_be_confirmed_only_when_latched_errors_are_listed_and_none_is_still_active()
         {
             var phone = StartDemo();

@@ -144,14 +144,8 @@ namespace Evravan.Forms.ViewModels
 
         private void AddErrors(IList<ErrorInfo> errors, (IList<CurrentError> curr, IList<CurrentError> lat) currAndLes)
         {
-            // With no history entries the method returns early. The active list then stays empty
-            // too, even when current or latched errors exist, and the Has* flags are not raised
-            // again.
-            if (!errors.Any())
-            {
-                return;
-            }
-
+            // An empty history still lists the current and latched errors (without their history
+            // entry) and raises the Has* flags again.
             //create errors for the list
             ActErrors.AddRange(_errorService.CreateActErrors(errors, currAndLes.curr, currAndLes.lat));
             HistoryErrors.AddRange(_errorService.CreateHistoryErrors(errors));
