@@ -204,6 +204,14 @@ namespace Evravan.Tests
 
                 // 25 Hz of at most 50 Hz is sent as 50 %.
                 Assert.True(phone.WaitFor(() => log.Has("table 108 = 00-00-48-42")), phone.Show());
+
+                // A send that fails while the link is briefly down does not end the sending.
+                var device = phone.OnMain(() => IoC.Get<IDriveControlService>().Device);
+                phone.OnMain(device.Disconnect).GetAwaiter().GetResult();
+                Assert.Null(phone.Do("wait 2"));
+                var sent = log.Count("table 108 = ");
+                Assert.True(phone.OnMain(device.TryReconnect).GetAwaiter().GetResult());
+                Assert.True(phone.WaitFor(() => log.Count("table 108 = ") > sent), phone.Show());
                 Assert.Null(phone.Do("tap Stop"));
                 Assert.True(phone.WaitFor(() => log.Has("table 186 = 5E-04-00-00")), phone.Show());
                 phone.OnMain(ControlPageViewModel.Reset);

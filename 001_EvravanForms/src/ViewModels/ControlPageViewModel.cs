@@ -298,6 +298,7 @@ namespace Evravan.Forms.ViewModels
 
             // The setpoint is sent once a second, and also 200 ms after the slider stops changing.
             // It is sent only while the setpoint switch is on and the setpoint source is MMI/PC.
+            // A send that fails is logged and counts as false, so the next one still goes out.
             _intervalService
                 .Interval(TimeSpan.FromSeconds(1))
                 .Select(_ => true)
@@ -305,7 +306,7 @@ namespace Evravan.Forms.ViewModels
                 .Where(_ => SwitchSollwert)
                 .Where(_ => ParameterSollwertIsMmiPc())
                 .Select(_ => CalculateSollwert())
-                .SelectMany(sollWert => Twin.SetSollwert(sollWert))
+                .SelectMany(sollWert => Twin.SetSollwert(sollWert).LogError().Catch(Observable.Return(false)))
                 .Subscribe(success => { },
                     e => Logger.LogError(e, "Can't send intervalled sollwert!"))
                 .DependsOn(this, "StartSendValueIntervall");
