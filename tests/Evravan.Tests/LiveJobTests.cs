@@ -255,6 +255,40 @@ namespace Evravan.Tests
         }
 
         [Fact]
+        public void Commissioning_frequency_setting_writes_the_direction_a_start_stop_choice_resets_once()
+        {
+            using (var log = new ControllerLog())
+            {
+                var phone = TestPhone.Connect();
+                Open(phone, "Commissioning", "400 V");
+                Assert.True(Enabled(phone, "Next"), phone.Show());
+                Assert.Null(phone.Do("tap Next"));
+                Assert.True(phone.WaitFor("T1"), phone.Show());
+                Assert.True(Enabled(phone, "Next"), phone.Show());
+                Assert.Null(phone.Do("tap Next"));
+                Assert.True(phone.WaitFor("Choose the operating mode"), phone.Show());
+                Assert.Null(phone.Do("tap Frequency setting mode"));
+                Assert.Null(phone.Do("tap Next"));
+                Assert.True(phone.WaitFor("( MMC direction of rotation )"), phone.Show());
+                Assert.Null(phone.Do("tap MMC direction of rotation"));
+                Assert.True(phone.WaitFor(() => log.Has("parameter 41 (Direction) = 3")), phone.Show());
+
+                // Start/stop source 8, the second "Undefined", also writes direction 0.
+                phone.OnMain(() =>
+                {
+                    var startStop = ((CommissioningFrequenzstellbetriebPageViewModel)Phone.Screen.Page.BindingContext).DropStartStopQuelle;
+                    startStop.SelectedItem = startStop.Items.Single(x => x.Index == 8);
+                });
+
+                Assert.True(phone.WaitFor(() => log.Has("parameter 41 (Direction) = 0")), phone.Show());
+                Assert.True(log.Has("parameter 7 (Start/stop src.) = 8"));
+                Assert.True(phone.WaitFor(": Rotation right (CW)"), phone.Show());
+                Assert.Null(phone.Do("wait 1"));
+                Assert.Equal(1, log.Count("parameter 41 (Direction) = 0"));
+            }
+        }
+
+        [Fact]
         public void Motor_identification_runs_through_self_commissioning_back_to_commissioning()
         {
             using (var log = new ControllerLog())

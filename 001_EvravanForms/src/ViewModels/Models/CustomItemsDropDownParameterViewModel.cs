@@ -43,13 +43,16 @@ namespace Evravan.Forms.ViewModels.Models
 
             SetItems();
 
-            // Each selection, combined with the latest active set, is sent to the device; the
-            // item's own Execute runs only after the parameter write succeeded.
+            // Each selection is sent to the device once, to the set active at that time, unless
+            // the device already holds its index and no other item shares that index (a selection
+            // that follows the device value); the item's own Execute runs only after the
+            // parameter write succeeded.
             _selectedItemSubscription = this.OnPropertyChanges(vm => vm.SelectedItem)
                 .WhereNotNull()
-                .CombineLatest(
+                .WithLatestFrom(
                     _driveControlTwin.ActiveParaSet,
                     (item, param) => (item: item, param: param))
+                .Where(data => !IndexIsSameAsParameter(data) || Items.Count(x => x.Index == data.item.Index) > 1)
                 .SelectMany(async data =>
                 {
                     var paramSet = await SetParameter(data.item, data.param);
@@ -71,8 +74,7 @@ namespace Evravan.Forms.ViewModels.Models
                 .Subscribe(data =>
                 {
                     Parameter = data.parameter;
-                    // Setting SelectedItem here also goes through the selection stream above, so a
-                    // value arriving from the device is sent back to it.
+                    // The selection stream above does not send this value back to the device.
                     UpdateSelectedItem((data.parameter, data.paraset));
                 });
         }
@@ -128,6 +130,7 @@ namespace Evravan.Forms.ViewModels.Models
                 // cannot be chosen can still become selected without being listed.
                 _itemSubscriptions.Add(Observable.Return(item)
                     .CombineLatest(_driveControlTwin.ActiveParaSet, (itm, param) => (itm, param))
+                    .Take(1)
                     .Do(SetSelectedItem)
                     .Where(data => data.itm.CanChoose)
                     .Subscribe(data => Items.Add(data.itm)));
