@@ -38,11 +38,11 @@ namespace Evravan.Forms.ViewModels.Models
 
             ItemTapped = new DelegateCommand(() =>
             {
-                // Each tap replaces the previous subscription without disposing it; only the
-                // latest one is released in Dispose.
+                // Each popup's value is sent once, to the set active when it is confirmed; the
+                // subscription then completes.
                 _popupSubscription = Observable.FromAsync(() => popupService.ShowInput(this))
                 .Where(result => !result.Canceled)
-                .CombineLatest(driveControlTwin.ActiveParaSet,
+                .WithLatestFrom(driveControlTwin.ActiveParaSet,
                     (result, paraset) => (result: result, paraset: paraset))
                 .SelectMany(resultAndParaset => SetParameter(resultAndParaset.result.Result, resultAndParaset.paraset))
                 .WhereIsFalse()

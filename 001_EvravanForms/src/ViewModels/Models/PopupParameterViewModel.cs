@@ -38,14 +38,14 @@ namespace Evravan.Forms.ViewModels.Models
                         languageService.GetUI("Error_Title_Common"),
                         languageService.GetUI("Popup_Error_SendingError"));
 
-            // Each tap replaces _popupSubscription without disposing the previous one. A cancelled
-            // popup sends nothing.
+            // Each popup's value is sent once, to the set active when it is confirmed; the
+            // subscription then completes. A cancelled popup sends nothing.
             ItemTapped = new DelegateCommand(() =>
             {
                 _popupSubscription =
                     Observable.FromAsync(() => popupService.ShowInput(this))
                               .Where((result) => !result.Canceled)
-                              .CombineLatest(_driveControlTwin.ActiveParaSet, (result, paraset) => (result, paraset))
+                              .WithLatestFrom(_driveControlTwin.ActiveParaSet, (result, paraset) => (result, paraset))
                               .SelectMany(async (resultAndParaset) => await SetParameter(resultAndParaset.result.Result, resultAndParaset.paraset))
                               .WhereIsFalse()
                               .LogError()
