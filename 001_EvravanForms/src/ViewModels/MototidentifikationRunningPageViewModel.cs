@@ -51,9 +51,8 @@ namespace Evravan.Forms.ViewModels
             if (!startedSuccessfully)
             {
                 Logger.LogInformation("SelfCom was not possible!");
-                // This creates an error toast but does not show it, and the page stays open with
-                // no status subscriptions.
-                ToastService.CreateError(LanguageService.GetUI("Error_Title_Common"), LanguageService.GetUI("Motoridentifikation_Error"));
+                // The error toast is shown, and the page stays open with no status subscriptions.
+                ToastService.CreateError(LanguageService.GetUI("Error_Title_Common"), LanguageService.GetUI("Motoridentifikation_Error")).Show();
                 return;
             }
 
