@@ -270,6 +270,8 @@ namespace Evravan.Tests
                 Assert.Null(phone.Do("tap Frequency setting mode"));
                 Assert.Null(phone.Do("tap Next"));
                 Assert.True(phone.WaitFor("( MMC direction of rotation )"), phone.Show());
+                // A dropdown takes a choice once its subscription, made on a thread of its own, is in place.
+                Assert.Null(phone.Do("wait 1"));
                 Assert.Null(phone.Do("tap MMC direction of rotation"));
                 Assert.True(phone.WaitFor(() => log.Has("parameter 41 (Direction) = 3")), phone.Show());
 
