@@ -88,6 +88,17 @@ namespace Evravan.Tests
         private static bool Shows(Phone.Phone phone, string title, string value) =>
             phone.WaitFor(() => ValueOf(phone.Screen.Render(), title) == value);
 
+        /// <summary>From the commissioning motor page through the T1 page to the operating modes.</summary>
+        private static void NextToOperatingModes(Phone.Phone phone)
+        {
+            Assert.True(Enabled(phone, "Next"), phone.Show());
+            Assert.Null(phone.Do("tap Next"));
+            Assert.True(phone.WaitFor("T1"), phone.Show());
+            Assert.True(Enabled(phone, "Next"), phone.Show());
+            Assert.Null(phone.Do("tap Next"));
+            Assert.True(phone.WaitFor("Choose the operating mode"), phone.Show());
+        }
+
         private static bool Enabled(Phone.Phone phone, string button) =>
             phone.WaitFor(() => phone.Screen.Render().Contains($"[{button}]")
                                 && !phone.Screen.Render().Contains($"[{button}] (disabled)"));
@@ -231,12 +242,7 @@ namespace Evravan.Tests
                 Assert.Null(phone.Do("tap OK"));
                 Assert.True(phone.WaitFor(() => log.Has("parameter 324 (Motor voltage) = 380")), phone.Show());
 
-                Assert.True(Enabled(phone, "Next"), phone.Show());
-                Assert.Null(phone.Do("tap Next"));
-                Assert.True(phone.WaitFor("T1"), phone.Show());
-                Assert.True(Enabled(phone, "Next"), phone.Show());
-                Assert.Null(phone.Do("tap Next"));
-                Assert.True(phone.WaitFor("Choose the operating mode"), phone.Show());
+                NextToOperatingModes(phone);
                 Assert.Null(phone.Do("tap Fixed frequency mode"));
                 Assert.Null(phone.Do("tap Next"));
                 Assert.True(phone.WaitFor("Number of fixed frequencies"), phone.Show());
@@ -261,12 +267,7 @@ namespace Evravan.Tests
             {
                 var phone = TestPhone.Connect();
                 Open(phone, "Commissioning", "400 V");
-                Assert.True(Enabled(phone, "Next"), phone.Show());
-                Assert.Null(phone.Do("tap Next"));
-                Assert.True(phone.WaitFor("T1"), phone.Show());
-                Assert.True(Enabled(phone, "Next"), phone.Show());
-                Assert.Null(phone.Do("tap Next"));
-                Assert.True(phone.WaitFor("Choose the operating mode"), phone.Show());
+                NextToOperatingModes(phone);
                 Assert.Null(phone.Do("tap Frequency setting mode"));
                 Assert.Null(phone.Do("tap Next"));
                 Assert.True(phone.WaitFor("( MMC direction of rotation )"), phone.Show());
