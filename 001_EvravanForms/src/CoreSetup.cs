@@ -52,7 +52,7 @@ namespace Evravan.Forms
             ioc.RegisterSingleton<IInveorFileHelperService, InveorFileHelperService>();
             ioc.RegisterSingleton<ILangFileDeserializerService, LangFileDeserializerService>();
             ioc.RegisterSingleton<IProcessValueCalculatorService, ProcessValueCalculatorService>();
-            ioc.RegisterSingleton<IExpertModeStatefulService, ExpertModeStatefulStatefulService>();
+            ioc.RegisterSingleton<IExpertModeStatefulService, ExpertModeStatefulService>();
 
             // customer services
             ioc.RegisterSingleton<IParameterHelperService, ObriTiaParameterHelperService>();

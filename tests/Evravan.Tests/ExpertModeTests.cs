@@ -53,13 +53,13 @@ namespace Evravan.Tests
 
         private readonly PasswordPopup _popup = new PasswordPopup();
         private readonly IDriveControlTwin _twin = DispatchProxy.Create<IDriveControlTwin, Twin>();
-        private readonly ExpertModeStatefulStatefulService _service;
+        private readonly ExpertModeStatefulService _service;
         private readonly Parameter _normal = new Parameter { PwlRd = 2, PwlWr = 2 };
         private readonly Parameter _expert = new Parameter { PwlRd = 3, PwlWr = 3 };
 
         public ExpertModeTests()
         {
-            _service = new ExpertModeStatefulStatefulService(_popup);
+            _service = new ExpertModeStatefulService(_popup);
         }
 
         [Fact]

@@ -12,7 +12,7 @@ namespace Evravan.Forms.Services
     /// is at most the level the mode grants. Expert mode starts off and is turned on only by the
     /// code held in HMI parameter 8 (Expertenmodus).
     /// </summary>
-    public class ExpertModeStatefulStatefulService : IExpertModeStatefulService
+    public class ExpertModeStatefulService : IExpertModeStatefulService
     {
         /// <summary>
         /// Level without expert mode: the user level the app writes parameters with.
@@ -28,7 +28,7 @@ namespace Evravan.Forms.Services
         private readonly IPopupService _popupService;
         private readonly BehaviorSubject<bool> _activated = new BehaviorSubject<bool>(false);
 
-        public ExpertModeStatefulStatefulService(IPopupService popupService)
+        public ExpertModeStatefulService(IPopupService popupService)
         {
             _popupService = popupService;
         }
