@@ -23,7 +23,7 @@ namespace Evravan.Forms.Services
         /// </summary>
         protected async Task<bool> IsBrandingOk()
         {
-            var deviceNameParameter = await DriveControl.GetHmiParameter(31);
+            var deviceNameParameter = await DriveControl.GetHmiParameter((int)HmiParameterIndex.Device);
             // Embedded null characters from the fixed-size name field are removed before
             // comparing.
             var deviceName = deviceNameParameter.UsrName?.Replace("\0", "");

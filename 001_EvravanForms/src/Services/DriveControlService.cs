@@ -96,7 +96,7 @@ namespace Evravan.Forms.Services
         {
             _logger.LogInformation("GetMachineState called");
             CheckBtDevice();
-            var telegram = _telegramService.CreateRDTableTelegram(88);
+            var telegram = _telegramService.CreateRDTableTelegram(TabIndex.CONVERTERSTATUS);
             var response = await Send(telegram);
             CheckSpError(response);
             var parsedData = response.ParseMachineState(0);
@@ -107,7 +107,7 @@ namespace Evravan.Forms.Services
         {
             _logger.LogInformation("GetApplType called");
             CheckBtDevice();
-            var telegram = _telegramService.CreateRDTableTelegram(179);
+            var telegram = _telegramService.CreateRDTableTelegram(TabIndex.MODULE);
             var response = await Send(telegram);
             var parsedData = response.ParseApplType(0);
             return parsedData;
@@ -117,7 +117,7 @@ namespace Evravan.Forms.Services
         {
             _logger.LogInformation("GetProcessDataApplication called");
             CheckBtDevice();
-            var telegram = _telegramService.CreateRDTableTelegram(66);
+            var telegram = _telegramService.CreateRDTableTelegram(TabIndex.PROCESS_APPLIKATION);
             var response = await Send(telegram);
             CheckSpError(response);
             var parsedData = new LOCDataIn(response, 0);
@@ -128,7 +128,7 @@ namespace Evravan.Forms.Services
         {
             _logger.LogInformation("GetProcessDataPower called");
             CheckBtDevice();
-            var telegram = _telegramService.CreateRDTableTelegram(68);
+            var telegram = _telegramService.CreateRDTableTelegram(TabIndex.PROCESS_POWER);
             var response = await Send(telegram);
             CheckSpError(response);
             var parsedData = new DataFromPs(response, 0);
@@ -139,7 +139,7 @@ namespace Evravan.Forms.Services
         {
             _logger.LogInformation("GetDeviceInfosOperatingData called");
             CheckBtDevice();
-            var telegram = _telegramService.CreateRDTableTelegram(85);
+            var telegram = _telegramService.CreateRDTableTelegram(TabIndex.DEVICEINFO_OPERATINGDATA);
             var response = await Send(telegram);
             CheckSpError(response);
             var parsedData = new OperatingData(response, 0);
@@ -150,7 +150,7 @@ namespace Evravan.Forms.Services
         {
             _logger.LogInformation("GetDeviceInfosEOL called");
             CheckBtDevice();
-            var telegram = _telegramService.CreateRDTableTelegram(2);
+            var telegram = _telegramService.CreateRDTableTelegram(TabIndex.DEVICEINFO_EOL);
             var response = await Send(telegram);
             CheckSpError(response);
             var parsedData = new EOLdata(response, 0);
@@ -161,7 +161,7 @@ namespace Evravan.Forms.Services
         {
             _logger.LogInformation("GetDeviceInfosSW called");
             CheckBtDevice();
-            var telegram = _telegramService.CreateRDTableTelegram(89);
+            var telegram = _telegramService.CreateRDTableTelegram(TabIndex.DEVICEINFO_SW);
             var response = await Send(telegram);
             CheckSpError(response);
             var parsedData = new VersionSW(response, 0);
@@ -185,7 +185,7 @@ namespace Evravan.Forms.Services
             var data = new byte[] {Convert.ToByte(index)};
             // The single data byte selects the log entry, and receiveData asks for the entry back
             // in the same exchange.
-            var telegram = _telegramService.CreateWRRDTableTelegram(tabIndex: 116, data: data, receiveData: true);
+            var telegram = _telegramService.CreateWRRDTableTelegram(tabIndex: TabIndex.ERROR_HISTORY, data: data, receiveData: true);
             var response = await Send(telegram);
             CheckSpError(response);
             var parsedData = new ErrorInfo(response, 0);
@@ -196,7 +196,7 @@ namespace Evravan.Forms.Services
         {
             _logger.LogInformation("GetSpsInput1 called");
             CheckBtDevice();
-            var telegram = _telegramService.CreateRDTableTelegram(169);
+            var telegram = _telegramService.CreateRDTableTelegram(TabIndex.SpsInput_1);
             var response = await Send(telegram);
             CheckSpError(response);
             return BitConverter.ToUInt32(response, 0);
@@ -208,7 +208,7 @@ namespace Evravan.Forms.Services
             CheckBtDevice();
 
             var byteData = BitConverter.GetBytes(data);
-            var telegram = _telegramService.CreateWRTableTelegram(169, byteData);
+            var telegram = _telegramService.CreateWRTableTelegram(TabIndex.SpsInput_1, byteData);
             // The write is bracketed by Login and Logout, also when Send throws; a drive error
             // reply counts as failure.
             await Login();
@@ -227,7 +227,7 @@ namespace Evravan.Forms.Services
         {
             _logger.LogInformation("GetSpsInput2 called");
             CheckBtDevice();
-            var telegram = _telegramService.CreateRDTableTelegram(170);
+            var telegram = _telegramService.CreateRDTableTelegram(TabIndex.SpsInput_2);
             var response = await Send(telegram);
             CheckSpError(response);
             return BitConverter.ToSingle(response, 0);
@@ -238,7 +238,7 @@ namespace Evravan.Forms.Services
             _logger.LogInformation("GetSpsInput3 called");
             CheckBtDevice();
 
-            var telegram = _telegramService.CreateRDTableTelegram(171);
+            var telegram = _telegramService.CreateRDTableTelegram(TabIndex.SpsInput_3);
             var response = await Send(telegram);
             CheckSpError(response);
             return BitConverter.ToSingle(response, 0);
@@ -248,7 +248,7 @@ namespace Evravan.Forms.Services
         {
             _logger.LogInformation("GetSpsInput4 called");
             CheckBtDevice();
-            var telegram = _telegramService.CreateRDTableTelegram(173);
+            var telegram = _telegramService.CreateRDTableTelegram(TabIndex.SpsInput_4);
             var response = await Send(telegram);
             CheckSpError(response);
             return BitConverter.ToSingle(response, 0);
@@ -258,7 +258,7 @@ namespace Evravan.Forms.Services
         {
             _logger.LogInformation("GetSpsOutput1 called");
             CheckBtDevice();
-            var telegram = _telegramService.CreateRDTableTelegram(165);
+            var telegram = _telegramService.CreateRDTableTelegram(TabIndex.SpsOutput_1);
             var response = await Send(telegram);
             CheckSpError(response);
             return BitConverter.ToUInt32(response, 0);
@@ -268,7 +268,7 @@ namespace Evravan.Forms.Services
         {
             _logger.LogInformation("GetSpsOutput2 called");
             CheckBtDevice();
-            var telegram = _telegramService.CreateRDTableTelegram(166);
+            var telegram = _telegramService.CreateRDTableTelegram(TabIndex.SpsOutput_2);
             var response = await Send(telegram);
             CheckSpError(response);
             return BitConverter.ToSingle(response, 0);
@@ -278,7 +278,7 @@ namespace Evravan.Forms.Services
         {
             _logger.LogInformation("GetSpsOutput3 called");
             CheckBtDevice();
-            var telegram = _telegramService.CreateRDTableTelegram(167);
+            var telegram = _telegramService.CreateRDTableTelegram(TabIndex.SpsOutput_3);
             var response = await Send(telegram);
             CheckSpError(response);
             return BitConverter.ToSingle(response, 0);
@@ -288,7 +288,7 @@ namespace Evravan.Forms.Services
         {
             _logger.LogInformation("GetSpsOutput4 called");
             CheckBtDevice();
-            var telegram = _telegramService.CreateRDTableTelegram(168);
+            var telegram = _telegramService.CreateRDTableTelegram(TabIndex.SpsOutput_4);
             var response = await Send(telegram);
             CheckSpError(response);
             return BitConverter.ToSingle(response, 0);
@@ -318,12 +318,12 @@ namespace Evravan.Forms.Services
         {
             _logger.LogInformation("GetActiveParaSet called");
             CheckBtDevice();
-            var telegram = _telegramService.CreateRDTableTelegram(194);
+            var telegram = _telegramService.CreateRDTableTelegram(TabIndex.ACTPARASET);
             var response = await Send(telegram);
 
             // On an error reply this returns Paraset.ActValue. Otherwise a first byte of 1 maps to
-            // enum value 0 and every other byte maps to 1.
-            var result = HasError(response) ? Paraset.ActValue : (Paraset) (response[0] == 1 ? 0 : 1);
+            // ActValue and every other byte maps to DefValue.
+            var result = HasError(response) ? Paraset.ActValue : response[0] == 1 ? Paraset.ActValue : Paraset.DefValue;
             return result;
         }
 
@@ -346,7 +346,7 @@ namespace Evravan.Forms.Services
             data[1] = Convert.ToByte((index & 0xff00) >> 8);
             data[2] = Convert.ToByte(PrameterReadUserLvl);
 
-            var telegram = _telegramService.CreateWRRDTableTelegram(tabIndex: 9, data: data, receiveData: true);
+            var telegram = _telegramService.CreateWRRDTableTelegram(tabIndex: TabIndex.PARAMETER, data: data, receiveData: true);
             var response = await Send(telegram);
 
             // Replies shorter than 60 bytes, such as a two-byte error reply, give null instead of
@@ -371,7 +371,7 @@ namespace Evravan.Forms.Services
             data[1] = Convert.ToByte((index & 0xff00) >> 8);
             data[2] = Convert.ToByte(PrameterReadUserLvl);
 
-            var telegram = _telegramService.CreateWRRDTableTelegram(tabIndex: 90, data: data, receiveData: true);
+            var telegram = _telegramService.CreateWRRDTableTelegram(tabIndex: TabIndex.HMI_PARAMETER, data: data, receiveData: true);
             var response = await Send(telegram);
 
             return response.Length < 60 ? null : new Parameter(response, 0);
@@ -392,7 +392,7 @@ namespace Evravan.Forms.Services
             Array.Resize(ref data, 61);
             data[60] = Convert.ToByte(PrameterWriteUserLvl);
 
-            var telegram = _telegramService.CreateWRRDTableTelegram(tabIndex: 9, data: data);
+            var telegram = _telegramService.CreateWRRDTableTelegram(tabIndex: TabIndex.PARAMETER, data: data);
             _logger.LogInformation(telegram.Item2.ToDebugString(telegram.Item1));
             var response = await Send(telegram);
             // Returns false unless the reply is the single byte 0x09.
@@ -408,7 +408,7 @@ namespace Evravan.Forms.Services
 
             // Logs in but never logs out, so the session stays open after this write.
             await Login();
-            var telegram = _telegramService.CreateWRTableTelegram(tabIndex: 108,
+            var telegram = _telegramService.CreateWRTableTelegram(tabIndex: TabIndex.BusSollwert,
                 data: BitConverter.GetBytes(val));
             var response = await Send(telegram);
             return response.Length == 1;
@@ -422,7 +422,7 @@ namespace Evravan.Forms.Services
             await Login();
             var controlWord = GetControlWord(word);
             var telegram =
-                _telegramService.CreateWRTableTelegram(tabIndex: 186, data: BitConverter.GetBytes(controlWord));
+                _telegramService.CreateWRTableTelegram(tabIndex: TabIndex.BusControlWord, data: BitConverter.GetBytes(controlWord));
             try
             {
                 var response = await Send(telegram);
@@ -445,7 +445,7 @@ namespace Evravan.Forms.Services
         {
             _logger.LogInformation("StartSelfcom called");
             CheckBtDevice();
-            var telegram = _telegramService.CreateWRRDTableTelegram(tabIndex: 121, data: new byte[] {0xAA});
+            var telegram = _telegramService.CreateWRRDTableTelegram(tabIndex: TabIndex.SELFCOM, data: new byte[] {0xAA});
             var response = await Send(telegram);
             return response.Length == 1 && response[0] == 0x00;
         }
@@ -460,7 +460,7 @@ namespace Evravan.Forms.Services
         {
             _logger.LogInformation("GetOutputs called");
             CheckBtDevice();
-            var telegram = _telegramService.CreateRDTableTelegram(114);
+            var telegram = _telegramService.CreateRDTableTelegram(TabIndex.OUTPUTS);
             var response = await Send(telegram);
             CheckSpError(response);
             return new Outputs(response);
@@ -474,7 +474,7 @@ namespace Evravan.Forms.Services
         {
             _logger.LogInformation("GetInfoAnalogInOut called");
             CheckBtDevice();
-            var telegram = _telegramService.CreateRDTableTelegram(115);
+            var telegram = _telegramService.CreateRDTableTelegram(TabIndex.INFO_ANALOG_INOUT);
             var response = await Send(telegram);
             CheckSpError(response);
             return new InfoAnalogInOut(response);
@@ -491,13 +491,13 @@ namespace Evravan.Forms.Services
                 // result instead of an exception.
                 var cOpData = new CustomOperatingData
                 {
-                    f_soll = await GetFloatFromTabIndex(78),
-                    drehzahl_u_min = await GetFloatFromTabIndex(158),
-                    pid_ist = await GetFloatFromTabIndex(138),
-                    pid_soll = await GetFloatFromTabIndex(139),
-                    bus_sollwert = await GetFloatFromTabIndex(184),
-                    bus_steuerwort = await GetBytesFromTabIndex(185), //controlword, word, 2 bytes
-                    bus_statuswort = await GetBytesFromTabIndex(152) //StatWordPayload
+                    f_soll = await GetFloatFromTabIndex(TabIndex.FrequenzSollwert),
+                    drehzahl_u_min = await GetFloatFromTabIndex(TabIndex.DrehzahlIstwert),
+                    pid_ist = await GetFloatFromTabIndex(TabIndex.PIDIstwert),
+                    pid_soll = await GetFloatFromTabIndex(TabIndex.PIDSollwert),
+                    bus_sollwert = await GetFloatFromTabIndex(TabIndex.FeldbusSollwert),
+                    bus_steuerwort = await GetBytesFromTabIndex(TabIndex.FeldbusSteuerwort), //controlword, word, 2 bytes
+                    bus_statuswort = await GetBytesFromTabIndex(TabIndex.FeldbusStatuswort) //StatWordPayload
                 };
 
                 return cOpData;
@@ -584,10 +584,10 @@ namespace Evravan.Forms.Services
             _logger.LogInformation("GetErrors called");
             CheckBtDevice();
 
-            var actAppl = await GetErrorBitCode(141);
-            var appPwr = await GetErrorBitCode(118);
-            var latchAppl = await GetErrorBitCode(117);
-            var latchPwr = await GetErrorBitCode(119);
+            var actAppl = await GetErrorBitCode(TabIndex.ACT_ERROR_APPL);
+            var appPwr = await GetErrorBitCode(TabIndex.ACT_ERROR_POWER);
+            var latchAppl = await GetErrorBitCode(TabIndex.LATCH_ERROR_APPL);
+            var latchPwr = await GetErrorBitCode(TabIndex.LATCH_ERROR_POWER);
 
             return (actAppl, appPwr, latchAppl, latchPwr);
         }
@@ -611,7 +611,7 @@ namespace Evravan.Forms.Services
         {
             _logger.LogInformation("ConfirmErrors called");
             CheckBtDevice();
-            var telegram = _telegramService.CreateWRTableTelegram(tabIndex: 133,
+            var telegram = _telegramService.CreateWRTableTelegram(tabIndex: TabIndex.ERROR_CONFIRM,
                 data: new byte[] {Convert.ToByte(1)});
             var response = await Send(telegram);
             // Success here means an empty reply payload.

@@ -441,7 +441,7 @@ namespace Evravan.Forms.Services
             return Schedule(Observable
                     .FromAsync(() => DriveControl.SetBusControlWord(word)), CreateOn.TaskPool)
                     .DoIf(success => word == BusControlWord.Start & success, success => _isMotorStartedSubject.OnNext(true))
-                    .DoIf(success => word != 0 & success, success => _isMotorStartedSubject.OnNext(false));
+                    .DoIf(success => word != BusControlWord.Start & success, success => _isMotorStartedSubject.OnNext(false));
         }
 
         public Task<bool> ConfirmErrors()
@@ -533,19 +533,19 @@ namespace Evravan.Forms.Services
             if (!await IsBrandingOk()) throw new UnknownDeviceException();
 
             // read all device data
-            HmiParameter.Add(await DriveControl.GetHmiParameter(1));
+            HmiParameter.Add(await DriveControl.GetHmiParameter((int)HmiParameterIndex.IstWerte));
             _readDataProgressSubject.OnNext(++actStepDone/totalSteps);
-            HmiParameter.Add(await DriveControl.GetHmiParameter(2));
+            HmiParameter.Add(await DriveControl.GetHmiParameter((int)HmiParameterIndex.Parametergruppen));
             _readDataProgressSubject.OnNext(++actStepDone/totalSteps);
-            HmiParameter.Add(await DriveControl.GetHmiParameter(4));
+            HmiParameter.Add(await DriveControl.GetHmiParameter((int)HmiParameterIndex.Fehlerspeicher));
             _readDataProgressSubject.OnNext(++actStepDone/totalSteps);
-            HmiParameter.Add(await DriveControl.GetHmiParameter(5));
+            HmiParameter.Add(await DriveControl.GetHmiParameter((int)HmiParameterIndex.AutoMotorident));
             _readDataProgressSubject.OnNext(++actStepDone/totalSteps);
-            HmiParameter.Add(await DriveControl.GetHmiParameter(7));
+            HmiParameter.Add(await DriveControl.GetHmiParameter((int)HmiParameterIndex.Steuern));
             _readDataProgressSubject.OnNext(++actStepDone/totalSteps);
-            HmiParameter.Add(await DriveControl.GetHmiParameter(31));
+            HmiParameter.Add(await DriveControl.GetHmiParameter((int)HmiParameterIndex.Device));
             _readDataProgressSubject.OnNext(++actStepDone/totalSteps);
-            HmiParameter.Add(await DriveControl.GetHmiParameter(8));
+            HmiParameter.Add(await DriveControl.GetHmiParameter((int)HmiParameterIndex.Expertenmodus));
             _readDataProgressSubject.OnNext(++actStepDone/totalSteps);
             
             _logger.LogDebug("GetMachineState...");

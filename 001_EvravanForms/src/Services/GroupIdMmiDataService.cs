@@ -65,7 +65,7 @@ namespace Evravan.Forms.Services
         {
             // 14 formatted as four hex digits is "000e", so Index 0x1A gives "#000e001a". An Index
             // above 0xFFFF would make the ID longer than eight digits.
-            return $"#{14:x4}{parameter.Index:x4}";
+            return $"#{(int)GroupID.GROUP_ID_MMI_DATA:x4}{parameter.Index:x4}";
         }
         
         /// <summary>

@@ -158,7 +158,7 @@ namespace Evravan.Forms.Services
         /// </summary>
         private static string GetIdForGroupIdParameter(Models.Parameter parameter)
         {
-            return $"#{2:x4}{parameter.Index:x4}";
+            return $"#{(int)GroupID.GROUP_ID_PARAMETER:x4}{parameter.Index:x4}";
         }
 
         /// <summary>

@@ -545,7 +545,7 @@ namespace Evravan.Forms.ViewModels
             if (!(exception is SpfErrorException spf))
                 return;
 
-            if (spf.SpfError != 1)
+            if (spf.SpfError != DriveControlService.SPF_ERR_ADDRESS)
                 return;
 
             // Where runs over the items array, not over LeftValues, so removing from LeftValues

@@ -153,7 +153,7 @@ namespace Evravan.Forms.ViewModels
             await _navigationService.ClearStackAndNavigateAsync("StartPage",
                                                                 new NavigationParameters
                                                                 {
-                                                                    { "ShowUnkonwDeviceErrorKey", true }
+                                                                    { StartPageViewModel.ShowUnkonwDeviceErrorKey, true }
                                                                 });
             await Device.Disconnect();
         }
@@ -190,7 +190,7 @@ namespace Evravan.Forms.ViewModels
                 await _navigationService.ClearStackAndNavigateAsync("StartPage",
                                                                     new NavigationParameters
                                                                     {
-                                                                        { "NavigateDirectlyToPageKey", "DiscoverBluetoothPage" }
+                                                                        { StartPageViewModel.NavigateDirectlyToPageKey, "DiscoverBluetoothPage" }
                                                                     });
             }
             else

@@ -101,7 +101,7 @@ namespace Evravan.Forms.ViewModels
             // value.
             ExpertModeStatefulService.Activated
                 .Select(_ =>
-                    Twin.HmiParameter.FirstOrDefault(p => p.Index == 4)).WhereNotNull()
+                    Twin.HmiParameter.FirstOrDefault(p => p.Index == (ushort)HmiParameterIndex.Fehlerspeicher)).WhereNotNull()
                 .Select(errorHmiParameter => ExpertModeStatefulService.CanShowParameter(errorHmiParameter))
                 .Subscribe(canShowErrorHist => IsErrorHistoryAvailable = canShowErrorHist)
                 .DependsOn(this);
@@ -159,7 +159,7 @@ namespace Evravan.Forms.ViewModels
 
         private async Task ErrorSelected(ErrorItemModel error)
         {
-            var navParams = new NavigationParameters {{"ErrorNavKey", error.Error}};
+            var navParams = new NavigationParameters {{ErrorDetailPageViewModel.ErrorNavKey, error.Error}};
             await NavigationService.NavigateAsync("ErrorDetailPage", navParams);
         }
 

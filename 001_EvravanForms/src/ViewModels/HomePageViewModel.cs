@@ -326,7 +326,7 @@ namespace Evravan.Forms.ViewModels
                     "DiscoverBluetoothPage",
                     new NavigationParameters
                     {
-                        { "ConnectAndSendParametersKey", true },
+                        { DiscoverBluetoothPageViewModel.ConnectAndSendParametersKey, true },
                     });
         }
 

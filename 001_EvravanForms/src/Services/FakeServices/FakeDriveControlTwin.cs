@@ -39,7 +39,7 @@ namespace Evravan.Forms.Services.FakeServices
         private const float MaxIMotorDemo = 4.7f;
         private const double SinDevider = 25;
         private const string DemoDumpFilePath = @"Demo/dump.INVEOR";
-        private static readonly TimeSpan FromMilliseconds = TimeSpan.FromMilliseconds(100);
+        private static readonly TimeSpan DemoTickInterval = TimeSpan.FromMilliseconds(100);
 
         public IBluetoothDevice Device { get; set; } = new FakeBtDevice
         {
@@ -112,17 +112,17 @@ namespace Evravan.Forms.Services.FakeServices
                 // In demo mode one item is emitted every 100 ms, and i is the tick count. The sine
                 // has a period of 2π·25 ≈ 157 ticks, about 15.7 s. At i = 39, sin(1.56) ≈ 1, which
                 // gives f_act_f ≈ 50 and i_motor ≈ 1.7 + 3 = 4.7.
-                DataFromPs = Observable.Interval(FromMilliseconds)
+                DataFromPs = Observable.Interval(DemoTickInterval)
                     .Select(_ => _twin.DataFromPs)
                     .Select((dataFromPs, i) =>
                     {
                         //set sinus for f_act_f
                         var sin = Math.Sin(i / SinDevider);
                         // Because the sine is used unsigned, f_act_f swings between -50 and 50.
-                        dataFromPs.f_act_f = MinFreqDemo + (float)(sin * 50);
+                        dataFromPs.f_act_f = MinFreqDemo + (float)(sin * (MaxFreqDemo - MinFreqDemo));
                         // Using the absolute value keeps i_motor between 1.7 and about 4.7 in both
                         // sine half-waves.
-                        dataFromPs.i_motor = MinIMotorDemo + (float)Math.Abs(sin * 2.999999761581421);
+                        dataFromPs.i_motor = MinIMotorDemo + (float)Math.Abs(sin * (MaxIMotorDemo - MinIMotorDemo));
                         return dataFromPs;
                     });
             }

@@ -341,7 +341,7 @@ namespace Evravan.Forms.ViewModels.ObriTia
         /// same rule applies to parameters 150, 151 and 152.
         /// </summary>
         private static float GetValue(Parameter parameter, Paraset paraset) =>
-            (int)paraset == 0
+            paraset == Paraset.ActValue
                 ? parameter.ValueAct
                 : parameter.ValueDef;
 
@@ -491,7 +491,7 @@ namespace Evravan.Forms.ViewModels.ObriTia
         {
             // The flag tells the Bluetooth discovery page to connect and then send parameters.
             return NavigationService.NavigateAsync("DiscoverBluetoothPage",
-                new NavigationParameters {{"ConnectAndSendParametersKey", true}});
+                new NavigationParameters {{DiscoverBluetoothPageViewModel.ConnectAndSendParametersKey, true}});
         }
     }
 }
