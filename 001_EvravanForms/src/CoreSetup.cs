@@ -81,7 +81,7 @@ namespace Evravan.Forms
 
             // Types ending in "Page" only; view models end in "PageViewModel", so they never land
             // here.
-            var pagesAndVms = typeof(CoreSetup)
+            var pages = typeof(CoreSetup)
                 .Assembly.GetTypes()
                 .Where(x => x.Name.EndsWith("Page", StringComparison.InvariantCulture))
                 .Where(x => !x.IsAbstract)
@@ -99,7 +99,7 @@ namespace Evravan.Forms
                 x.IsGenericMethod &&
                 x.GetGenericArguments().Length == 2);
 
-            pagesAndVms.ForEach(p =>
+            pages.ForEach(p =>
             {
                 // StartsWith prefix match: a page "MainPage" pairs with the first view model whose
                 // name begins with "MainPage", so "MainPageViewModel" and also

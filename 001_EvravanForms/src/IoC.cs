@@ -54,7 +54,7 @@ namespace Evravan.Forms
         /// </summary>
         public object Resolve(Type interfaceType)
         {
-            var waitForCreation = false;
+            var created = false;
             if (_typeRegistrations.ContainsKey(interfaceType)) {
                 return _typeRegistrations[interfaceType]();
             }
@@ -63,9 +63,9 @@ namespace Evravan.Forms
                 // it. If the factory returns null, later resolves return that null.
                 if (_singletons.ContainsKey(interfaceType) && _singletons[interfaceType] is Func<object>) {
                     _singletons[interfaceType] = ((Func<object>)_singletons[interfaceType])();
-                    waitForCreation = true;
+                    created = true;
                 }
-                if (waitForCreation || _singletons.ContainsKey(interfaceType))
+                if (created || _singletons.ContainsKey(interfaceType))
                     return _singletons[interfaceType];
             }
             throw new KeyNotFoundException("unknown interface: " + interfaceType.FullName);
@@ -86,16 +86,16 @@ namespace Evravan.Forms
         /// </summary>
         public object ResolveOrDefault(Type interfaceType)
         {
-            var waitForCreation = false;
+            var created = false;
             if (_typeRegistrations.ContainsKey(interfaceType)) {
                 return _typeRegistrations[interfaceType]();
             }
             else {
                 if (_singletons.ContainsKey(interfaceType) && _singletons[interfaceType] is Func<object>) {
                     _singletons[interfaceType] = ((Func<object>)_singletons[interfaceType])();
-                    waitForCreation = true;
+                    created = true;
                 }
-                if (waitForCreation || _singletons.ContainsKey(interfaceType))
+                if (created || _singletons.ContainsKey(interfaceType))
                     return _singletons[interfaceType];
             }
 
@@ -217,11 +217,11 @@ namespace Evravan.Forms
         {
             if (_singletons.ContainsKey(interfaceType))
             {
-                _singletons[interfaceType] = (Func<object>)lazyConstructor;
+                _singletons[interfaceType] = lazyConstructor;
             }
             else
             {
-                _singletons.Add(interfaceType, (Func<object>)lazyConstructor);
+                _singletons.Add(interfaceType, lazyConstructor);
             }
             RaiseRegisteredType(interfaceType);
             return this;

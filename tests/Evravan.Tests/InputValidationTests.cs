@@ -42,11 +42,11 @@ namespace Evravan.Tests
         [InlineData("0", false, false, true)] // an emptied field reaches validation as "0"
         [InlineData("12-3", true, false, false)]
         [InlineData("", true, false, false)]
-        public void Out_of_range_and_non_numbers_are_refused_with_their_kind(string text, bool isEmt, bool isTooHigh, bool isTooLow)
+        public void Out_of_range_and_non_numbers_are_refused_with_their_kind(string text, bool isNotParseable, bool isTooHigh, bool isTooLow)
         {
             var e = Assert.Throws<InputException>(() => _validation.ParseAndValidate(_parameter, text));
 
-            Assert.Equal((isEmt, isTooHigh, isTooLow), (e.IsEMT, e.IsTooValueTooHigh, e.IsValueTooLow));
+            Assert.Equal((isNotParseable, isTooHigh, isTooLow), (e.IsNotParseable, e.IsValueTooHigh, e.IsValueTooLow));
         }
 
         [Theory]
@@ -70,7 +70,7 @@ namespace Evravan.Tests
 
             Assert.False(validation.ContainsInvalidChars(text));
             Assert.Equal("192.168.0.1", string.Join(".", BitConverter.GetBytes(value).Reverse()));
-            Assert.True(Assert.Throws<InputException>(() => validation.ParseAndValidate(ip, "192.168.0.256")).IsEMT);
+            Assert.True(Assert.Throws<InputException>(() => validation.ParseAndValidate(ip, "192.168.0.256")).IsNotParseable);
         }
     }
 }

@@ -27,19 +27,19 @@ namespace Evravan.Forms.Converters
         public object Convert([CanBeNull] object data, Type __, [CanBeNull] object ConverterParameter,
             CultureInfo ___)
         {
-            var todoKey = ConverterParameter?.ToString() ?? string.Empty;
+            var translationKey = ConverterParameter?.ToString() ?? string.Empty;
 
             // An empty or whitespace key cannot be looked up, so it throws instead of showing
             // empty text.
-            if (string.IsNullOrWhiteSpace(todoKey))
-                throw new ArgumentException($"Translation Key cannot be null/empty ('{todoKey}')",
+            if (string.IsNullOrWhiteSpace(translationKey))
+                throw new ArgumentException($"Translation Key cannot be null/empty ('{translationKey}')",
                     nameof(ConverterParameter));
 
             if (data != null)
             {
-                if (todoKey.Contains(","))
+                if (translationKey.Contains(","))
                 {
-                    var split = todoKey.Split(new[] { ',' });
+                    var split = translationKey.Split(new[] { ',' });
 
                     // The bound value goes first so it fills {0} in the translated format string.
                     // The remaining comma parts then fill {1} onward.
@@ -49,27 +49,27 @@ namespace Evravan.Forms.Converters
                     return _languageService.GetUI(split[0], allParams.ToArray());
                 }
 
-                return _languageService.GetUI(todoKey, new[] { data });
+                return _languageService.GetUI(translationKey, new[] { data });
             }
             else
             {
-                if (todoKey.Contains(","))
+                if (translationKey.Contains(","))
                 {
-                    var split = todoKey.Split(new[] { ',' });
+                    var split = translationKey.Split(new[] { ',' });
 
                     // With no bound value, only the comma parts after the key are passed as format
                     // arguments.
                     return _languageService.GetUI(split[0], split.Skip(1).ToArray());
                 }
 
-                return _languageService.GetUI(todoKey);
+                return _languageService.GetUI(translationKey);
             }
         }
 
         /// <summary>
         /// Translated text cannot be mapped back to its key, so two-way bindings are not supported.
         /// </summary>
-        public object ConvertBack(object a, Type __, object ___, CultureInfo ____)
+        public object ConvertBack(object value, Type __, object ___, CultureInfo ____)
         {
             throw new NotImplementedException("there is no conversion from a translated text to its corresponding key");
         }

@@ -38,7 +38,6 @@ namespace Evravan.Forms.Converters
                 var parameter = parameterObj?.ToString()?.Replace("::", @"\colon")?.Replace(";;", @"\semicolon");
                 // value;;someS;;someO:::::anotherO
 
-                var isParameterMatch = new Regex(@"[^;:]*:[^;:]+");
                 var isParameterFullMatch = new Regex(@"[^;:]*:[^;:]+(,[^;:]*:[^;:]+)*");
 
                 var fullMatch = isParameterFullMatch.Match(parameter);
@@ -62,19 +61,19 @@ namespace Evravan.Forms.Converters
                         dictionary.Add("", split[0]);
                 }
 
-                string match2 = null;
+                string match = null;
                 // An exact key match wins over the "_" entry, which acts as the catch-all for
                 // unlisted values.
                 if (dictionary.ContainsKey(valueString))
                 {
-                    match2 = dictionary[valueString];
+                    match = dictionary[valueString];
                 }
                 else if (dictionary.ContainsKey("_"))
                 {
-                    match2 = dictionary["_"];
+                    match = dictionary["_"];
                 }
 
-                result = ConvertToType(match2.Replace(@"\colon", ":").Replace(@"\semicolon", ";"), targetType);
+                result = ConvertToType(match.Replace(@"\colon", ":").Replace(@"\semicolon", ";"), targetType);
             }
             catch (Exception e)
             {

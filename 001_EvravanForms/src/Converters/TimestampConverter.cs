@@ -33,9 +33,7 @@ namespace Evravan.Forms.Converters
         /// </summary>
         public static string GetFormattedTimestamp(object value)
         {
-            var sstr = value?.ToString();
-
-            if (!double.TryParse(sstr, out double seconds)) return "00:00:00";
+            if (!double.TryParse(value?.ToString(), out double seconds)) return "00:00:00";
 
             var t = TimeSpan.FromSeconds(seconds);
             var s = t.Seconds;

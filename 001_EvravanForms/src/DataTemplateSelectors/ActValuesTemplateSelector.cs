@@ -14,15 +14,13 @@ namespace Evravan.Forms.DataTemplateSelectors
 
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
         {
-            // Pattern cases on the cast result. A failed cast gives null, which does not match, so
-            // the next check runs.
-            switch(item as NameValueItemModel<string>)
+            switch (item)
             {
                 case NameValueItemModel<string> stringItem:
                     return this.StringTemplate;
             }
 
-            switch (item as NameValueItemModel<bool>)
+            switch (item)
             {
                 case NameValueItemModel<bool> stateItem:
                     return this.StatusTemplate;

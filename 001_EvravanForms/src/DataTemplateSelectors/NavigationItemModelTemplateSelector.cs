@@ -16,19 +16,19 @@ namespace Evravan.Forms.DataTemplateSelectors
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
         {
             // Order matters if these models inherit from one another: the first match wins.
-            switch (item as ImageNavigationItemModel)
+            switch (item)
             {
                 case ImageNavigationItemModel imageNavigationItem:
                     return this.ImageItemTemplate;
             }
 
-            switch (item as SwitchNavigationItemModel)
+            switch (item)
             {
                 case SwitchNavigationItemModel switchNavigationItem:
                     return this.SwitchItemTemplate;
             }
 
-            switch (item as ButtonNavigationItemModel)
+            switch (item)
             {
                 case ButtonNavigationItemModel buttonNavigationItem:
                     return this.ButtonItemTemplate;

@@ -15,7 +15,7 @@ namespace Evravan.Forms.DataTemplateSelectors
 
     protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
     {
-      return item as DropDownParameterViewModel != null ? DropdownTemplate : PopupTemplate;
+      return item is DropDownParameterViewModel ? DropdownTemplate : PopupTemplate;
     }
   }
 }

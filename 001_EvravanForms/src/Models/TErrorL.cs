@@ -41,7 +41,6 @@ namespace Evravan.Forms.Models
             spi_communication = (data[startIndex + 2] & 0x04) != 0;
             hw_enable_path = (data[startIndex + 2] & 0x08) != 0;
             ramp = (data[startIndex + 2] & 0x10) != 0;
-            motorphasebreak = (data[startIndex + 1] & 0x20) != 0;
             pull_out = (data[startIndex + 2] & 0x20) != 0;
             generic = (data[startIndex + 2] & 0x40) != 0;
         }

@@ -18,9 +18,9 @@ namespace Evravan.Forms.Models
             var reader = data.GetReader(startIndex, 4);
 
             mc_state = reader.ReadUInt16();
-            byte[] err = new byte[2];
-            reader.ReadBytes(err, 0);
-            sto_info = new UStoInfo(err, 0);
+            byte[] stoBytes = new byte[2];
+            reader.ReadBytes(stoBytes, 0);
+            sto_info = new UStoInfo(stoBytes, 0);
         }
 
         public override string ToString()

@@ -38,9 +38,9 @@ namespace Evravan.Forms.Pages
 
 		static void BaseConnectedStatePageContentPropertyChanged(BindableObject bindable, object oldValue, object newValue)
 		{
-			BaseConnectedStatePage sb = (BaseConnectedStatePage)bindable;
+			BaseConnectedStatePage page = (BaseConnectedStatePage)bindable;
 			// Forward the bindable value into the content row of the layout.
-			sb.BaseConnectedStatePageContentView.Content = (View)newValue;
+			page.BaseConnectedStatePageContentView.Content = (View)newValue;
 		}
 
 		public View BaseConnectedStatePageContent
@@ -51,10 +51,9 @@ namespace Evravan.Forms.Pages
 
 		static void TitleImagePropertyChanged(BindableObject bindable, object oldValue, object newValue)
 		{
-			BaseConnectedStatePage sb = (BaseConnectedStatePage)bindable;
-			ImageSource newText = (ImageSource)newValue;
+			BaseConnectedStatePage page = (BaseConnectedStatePage)bindable;
 
-			sb.CustomNavigationBarView.TitleImage = newText;
+			page.CustomNavigationBarView.TitleImage = (ImageSource)newValue;
 		}
 
 		public ImageSource TitleImage

@@ -21,7 +21,7 @@ namespace Evravan.Forms.Pages
 
         private Grid Popup { get; set; }
 
-        private ContentView ContenContentView { get; set; }
+        private ContentView PageContentView { get; set; }
 
         private ContentView NavigationView { get; set; }
 
@@ -56,10 +56,10 @@ namespace Evravan.Forms.Pages
             };
 
             NavigationView = new ContentView();
-            ContenContentView = new ContentView();
+            PageContentView = new ContentView();
 
             BaseGrid.Children.Add(NavigationView, 0, 0);
-            BaseGrid.Children.Add(ContenContentView, 0, 2);
+            BaseGrid.Children.Add(PageContentView, 0, 2);
 
             Popup = new Grid
             {
@@ -94,7 +94,7 @@ namespace Evravan.Forms.Pages
         private static void ContentPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var page = (BasePage)bindable;
-            page.ContenContentView.Content = (View)newValue;
+            page.PageContentView.Content = (View)newValue;
         }
 
         /// <summary>

@@ -56,7 +56,7 @@ namespace Evravan.Forms.Services
 
             // Each service may return an empty list when its part of the TwinData is null, so a
             // partial snapshot still exports.
-            var subroot = new XElement(SubRootElementName, parameterList) as object;
+            var subroot = new XElement(SubRootElementName, parameterList);
             var root = new XElement(RootElementName, subroot);
             root.SetAttributeValue("type", "Inveor");
 
@@ -90,8 +90,8 @@ namespace Evravan.Forms.Services
                 // The fragment conformance level lets the parser accept the text without enforcing
                 // a single-root document.
                 var settings = new XmlReaderSettings { ValidationType = ValidationType.None, ConformanceLevel = ConformanceLevel.Fragment };
-                var reader2 = XmlReader.Create(xmlStream, settings);
-                var doc = XDocument.Load(reader2);
+                var xmlReader = XmlReader.Create(xmlStream, settings);
+                var doc = XDocument.Load(xmlReader);
 
                 // Takes the first child of the root element as the parameter list, whatever it is
                 // named. If either level is missing, the list is null and is passed on as null.

@@ -393,7 +393,7 @@ namespace Evravan.Forms.Services
             data[60] = Convert.ToByte(PrameterWriteUserLvl);
 
             var telegram = _telegramService.CreateWRRDTableTelegram(tabIndex: TabIndex.PARAMETER, data: data);
-            _logger.LogInformation(telegram.Item2.ToDebugString(telegram.Item1));
+            _logger.LogInformation(telegram.data.ToDebugString(telegram.size));
             var response = await Send(telegram);
             // Returns false unless the reply is the single byte 0x09.
             if (response.Length != 1 || response[0] != 0x09) return false;
@@ -537,10 +537,10 @@ namespace Evravan.Forms.Services
         /// Sends one telegram and waits for the first decoded reply. It fails with a
         /// TimeoutException if no reply arrives within Timeout milliseconds (3000 ms).
         /// </summary>
-        private async Task<byte[]> Send((int size, byte[] telegram) telegram)
+        private async Task<byte[]> Send((int size, byte[] data) telegram)
         {
             var simpleResultPosted = Observable.FromAsync(() =>
-                Device.Send(telegram.telegram, 0, telegram.size));
+                Device.Send(telegram.data, 0, telegram.size));
 
             var dataTransmittedEvent = Observable.FromEventPattern(x => Device.DataTransmitted += x,
                 x => Device.DataTransmitted -= x);
@@ -585,11 +585,11 @@ namespace Evravan.Forms.Services
             CheckBtDevice();
 
             var actAppl = await GetErrorBitCode(TabIndex.ACT_ERROR_APPL);
-            var appPwr = await GetErrorBitCode(TabIndex.ACT_ERROR_POWER);
+            var actPwr = await GetErrorBitCode(TabIndex.ACT_ERROR_POWER);
             var latchAppl = await GetErrorBitCode(TabIndex.LATCH_ERROR_APPL);
             var latchPwr = await GetErrorBitCode(TabIndex.LATCH_ERROR_POWER);
 
-            return (actAppl, appPwr, latchAppl, latchPwr);
+            return (actAppl, actPwr, latchAppl, latchPwr);
         }
 
         /// <summary>

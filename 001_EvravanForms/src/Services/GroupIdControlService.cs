@@ -122,18 +122,18 @@ namespace Evravan.Forms.Services
         /// </summary>
         public override void Create(IList<XElement> elements, TwinData twinData)
         {
-            var lOCDataIn = twinData.LOCDataIn ?? (twinData.LOCDataIn = new Models.LOCDataIn());
+            var locDataIn = twinData.LOCDataIn ?? (twinData.LOCDataIn = new Models.LOCDataIn());
             var infoAnalogInOut = twinData.InfoAnalogInOut ?? (twinData.InfoAnalogInOut = new Models.InfoAnalogInOut());
             var outputs = twinData.Outputs ?? (twinData.Outputs = new Models.Outputs());
             var customOperatingData = twinData.CustomOperatingData ?? (twinData.CustomOperatingData = new Models.CustomOperatingData());
 
-            lOCDataIn.an_in_1 = Get<float>(elements, "#000d0001");
-            lOCDataIn.an_in_2 = Get<float>(elements, "#000d0002");
-            lOCDataIn.dig_in1 = Get<bool>(elements, "#000d000b");
-            lOCDataIn.dig_in2 = Get<bool>(elements, "#000d000c");
-            lOCDataIn.dig_in3 = Get<bool>(elements, "#000d000d");
-            lOCDataIn.dig_in4 = Get<bool>(elements, "#000d000e");
-            lOCDataIn.dig_in5 = Get<bool>(elements, "#000d000f");
+            locDataIn.an_in_1 = Get<float>(elements, "#000d0001");
+            locDataIn.an_in_2 = Get<float>(elements, "#000d0002");
+            locDataIn.dig_in1 = Get<bool>(elements, "#000d000b");
+            locDataIn.dig_in2 = Get<bool>(elements, "#000d000c");
+            locDataIn.dig_in3 = Get<bool>(elements, "#000d000d");
+            locDataIn.dig_in4 = Get<bool>(elements, "#000d000e");
+            locDataIn.dig_in5 = Get<bool>(elements, "#000d000f");
             infoAnalogInOut.an_out_1 = Get<float>(elements, "#000d0015");
             outputs.Dig_Out1 = Get<bool>(elements, "#000d001f");
             outputs.Dig_Out2 = Get<bool>(elements, "#000d0020");
@@ -142,7 +142,7 @@ namespace Evravan.Forms.Services
             customOperatingData.f_soll = Get<float>(elements, "#000d005d");
             // freigabe_le is read from "#000d005e", the same ID it is written under, even though
             // it is listed last here.
-            lOCDataIn.freigabe_le = Get<bool>(elements, "#000d005e");
+            locDataIn.freigabe_le = Get<bool>(elements, "#000d005e");
         }
     }
 }

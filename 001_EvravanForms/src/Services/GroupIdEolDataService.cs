@@ -46,17 +46,17 @@ namespace Evravan.Forms.Services
         /// </summary>
         public override void Create(IList<XElement> elements, TwinData twinData)
         {
-            var eOLData = twinData.EOLdata ?? (twinData.EOLdata = new EOLdata());
+            var eolData = twinData.EOLdata ?? (twinData.EOLdata = new EOLdata());
 
-            eOLData.hw_stand_string = Get<string>(elements, "#00050001");
-            eOLData.sw_stand_string = Get<string>(elements, "#00050002");
-            eOLData.para_stand_string = Get<string>(elements, "#00050003");
-            eOLData.cdb_art_index_string = Get<string>(elements, "#00050004");
-            eOLData.artikel_nummer_string = Get<string>(elements, "#00050005");
-            eOLData.serial_nummer_string = Get<string>(elements, "#00050006");
-            eOLData.inveor_variante_string = Get<string>(elements, "#0005000c");
-            eOLData.dauerlauf_min_string = Get<string>(elements, "#00050008");
-            eOLData.io_byte_string = Get<string>(elements, "#00050009");
+            eolData.hw_stand_string = Get<string>(elements, "#00050001");
+            eolData.sw_stand_string = Get<string>(elements, "#00050002");
+            eolData.para_stand_string = Get<string>(elements, "#00050003");
+            eolData.cdb_art_index_string = Get<string>(elements, "#00050004");
+            eolData.artikel_nummer_string = Get<string>(elements, "#00050005");
+            eolData.serial_nummer_string = Get<string>(elements, "#00050006");
+            eolData.inveor_variante_string = Get<string>(elements, "#0005000c");
+            eolData.dauerlauf_min_string = Get<string>(elements, "#00050008");
+            eolData.io_byte_string = Get<string>(elements, "#00050009");
         }
     }
 }

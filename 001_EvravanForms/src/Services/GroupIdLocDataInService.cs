@@ -55,19 +55,19 @@ namespace Evravan.Forms.Services
         /// </summary>
         public override void Create(IList<XElement> elements, TwinData twinData)
         {
-            var lOCDataIn = twinData.LOCDataIn ?? (twinData.LOCDataIn = new Models.LOCDataIn());
+            var locDataIn = twinData.LOCDataIn ?? (twinData.LOCDataIn = new Models.LOCDataIn());
 
-            lOCDataIn.dig_in1 = Get<bool>(elements, "#00030001");
-            lOCDataIn.dig_in2 = Get<bool>(elements, "#00030002");
-            lOCDataIn.dig_in3 = Get<bool>(elements, "#00030003");
-            lOCDataIn.dig_in4 = Get<bool>(elements, "#00030004");
-            lOCDataIn.freigabe_le = Get<bool>(elements, "#00030005");
-            lOCDataIn.digin_anin1 = Get<bool>(elements, "#00030007");
-            lOCDataIn.digin_anin2 = Get<bool>(elements, "#00030008");
-            lOCDataIn.ftaster_in1 = Get<bool>(elements, "#00030009");
-            lOCDataIn.an_in_1 = Get<float>(elements, "#00030021");
-            lOCDataIn.an_in_2 = Get<float>(elements, "#00030022");
-            lOCDataIn.an_in_poti = Get<float>(elements, "#00030023");
+            locDataIn.dig_in1 = Get<bool>(elements, "#00030001");
+            locDataIn.dig_in2 = Get<bool>(elements, "#00030002");
+            locDataIn.dig_in3 = Get<bool>(elements, "#00030003");
+            locDataIn.dig_in4 = Get<bool>(elements, "#00030004");
+            locDataIn.freigabe_le = Get<bool>(elements, "#00030005");
+            locDataIn.digin_anin1 = Get<bool>(elements, "#00030007");
+            locDataIn.digin_anin2 = Get<bool>(elements, "#00030008");
+            locDataIn.ftaster_in1 = Get<bool>(elements, "#00030009");
+            locDataIn.an_in_1 = Get<float>(elements, "#00030021");
+            locDataIn.an_in_2 = Get<float>(elements, "#00030022");
+            locDataIn.an_in_poti = Get<float>(elements, "#00030023");
         }
     }
 }

@@ -167,9 +167,9 @@ namespace Evravan.Forms.Services
         /// </summary>
         public override void Create(IList<XElement> elements, TwinData twinData)
         {
-            var parameter = twinData.Parameter ?? (twinData.Parameter = new List<Models.Parameter>());
+            var parameters = twinData.Parameter ?? (twinData.Parameter = new List<Models.Parameter>());
 
-            parameter.AddRange(
+            parameters.AddRange(
                 GetElementsIdStartWith(elements, "#0002").Select(element =>
                     new Models.Parameter
                     {

@@ -9,8 +9,8 @@ namespace Evravan.Forms.Services
     {
         /// <summary>
         /// Parses the string and validates the inside.
-        /// Threw <see cref="InputException.IsEMT"/> when user enter no parseable string.
-        /// Throws <see cref="InputException.IsTooValueTooHigh"/> or <see cref="InputException.IsValueTooLow"/> when the value is out of range.
+        /// Threw <see cref="InputException.IsNotParseable"/> when user enter no parseable string.
+        /// Throws <see cref="InputException.IsValueTooHigh"/> or <see cref="InputException.IsValueTooLow"/> when the value is out of range.
         /// </summary>
         /// <param name="parameter"></param>
         /// <param name="s"></param>

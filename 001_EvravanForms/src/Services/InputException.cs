@@ -11,23 +11,23 @@ namespace Evravan.Forms.Services
         /// <summary>
         /// The text is no number (for an ipv4 unit: no IPv4 address).
         /// </summary>
-        public bool IsEMT { get; }
+        public bool IsNotParseable { get; }
 
         /// <summary>
         /// The value is above the parameter's LimitHi.
         /// </summary>
-        public bool IsTooValueTooHigh { get; }
+        public bool IsValueTooHigh { get; }
 
         /// <summary>
         /// The value is below the parameter's LimitLo.
         /// </summary>
         public bool IsValueTooLow { get; }
 
-        public InputException(string message, bool isEmt = false, bool isTooValueTooHigh = false, bool isValueTooLow = false)
+        public InputException(string message, bool isNotParseable = false, bool isValueTooHigh = false, bool isValueTooLow = false)
             : base(message)
         {
-            IsEMT = isEmt;
-            IsTooValueTooHigh = isTooValueTooHigh;
+            IsNotParseable = isNotParseable;
+            IsValueTooHigh = isValueTooHigh;
             IsValueTooLow = isValueTooLow;
         }
     }

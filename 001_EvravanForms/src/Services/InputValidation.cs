@@ -27,9 +27,9 @@ namespace Evravan.Forms.Services
                 return ParseIpv4(s);
 
             if (!float.TryParse(s, NumberStyles.Float, CultureInfo.CurrentCulture, out var value))
-                throw new InputException($"'{s}' is not a number.", isEmt: true);
+                throw new InputException($"'{s}' is not a number.", isNotParseable: true);
             if (value > parameter.LimitHi)
-                throw new InputException($"{value} is above {parameter.LimitHi}.", isTooValueTooHigh: true);
+                throw new InputException($"{value} is above {parameter.LimitHi}.", isValueTooHigh: true);
             if (value < parameter.LimitLo)
                 throw new InputException($"{value} is below {parameter.LimitLo}.", isValueTooLow: true);
 
@@ -70,12 +70,12 @@ namespace Evravan.Forms.Services
             var octets = s.Split('.');
             var bytes = new byte[4];
             if (octets.Length != bytes.Length)
-                throw new InputException($"'{s}' is not an IPv4 address.", isEmt: true);
+                throw new InputException($"'{s}' is not an IPv4 address.", isNotParseable: true);
 
             for (var i = 0; i < octets.Length; i++)
             {
                 if (!byte.TryParse(octets[i], NumberStyles.None, CultureInfo.InvariantCulture, out bytes[bytes.Length - 1 - i]))
-                    throw new InputException($"'{s}' is not an IPv4 address.", isEmt: true);
+                    throw new InputException($"'{s}' is not an IPv4 address.", isNotParseable: true);
             }
 
             return BitConverter.ToSingle(bytes, 0);

@@ -21,18 +21,18 @@ namespace Evravan.Forms.Services
         private readonly Subject<SupportedLanguage> _languageSubject = new Subject<SupportedLanguage>();
         private readonly ILogger _logger;
         private readonly IPersistentStorageService _persistentStorageService;
-        private readonly IOSService _oSService;
+        private readonly IOSService _osService;
         private readonly ILangFileDeserializerService _langFileDeserializerService;
         private SupportedLanguage _selectedLanguage;
         string _parameter257DefName;
         string _parameter257UsrName;
         Parameter _parameter257;
 
-        public LanguageService(ILogger logger, IPersistentStorageService persistentStorageService , IOSService oSService, ILangFileDeserializerService langFileDeserializerService)
+        public LanguageService(ILogger logger, IPersistentStorageService persistentStorageService , IOSService osService, ILangFileDeserializerService langFileDeserializerService)
         {
             _logger = logger;
             _persistentStorageService = persistentStorageService;
-            _oSService = oSService;
+            _osService = osService;
             _langFileDeserializerService = langFileDeserializerService;
             // With no stored language, the system locale picks one; the setter then stores it and
             // loads the texts.
@@ -113,7 +113,7 @@ namespace Evravan.Forms.Services
 
         private void PerformInitialLanguageSetup()
         {
-            var systemLocalization = _oSService.PreferredSystemLocalization;
+            var systemLocalization = _osService.PreferredSystemLocalization;
             SelectedLanguage = systemLocalization.LanguageFromLocale();
         }
 
@@ -125,17 +125,17 @@ namespace Evravan.Forms.Services
         {
             try
             {
-                using (StreamReader appTextsStreamReader = new StreamReader(_oSService.OpenAppFile(AppTextsPath)))
+                using (StreamReader appTextsStreamReader = new StreamReader(_osService.OpenAppFile(AppTextsPath)))
                 {
                     _dictionary.Ui = _langFileDeserializerService.ParseDeviceTexts(appTextsStreamReader, SelectedLanguage);
                 }
 
-                using (StreamReader deviceTextsStreamReader = new StreamReader(_oSService.OpenAppFile(DeviceTextsPath)))
+                using (StreamReader deviceTextsStreamReader = new StreamReader(_osService.OpenAppFile(DeviceTextsPath)))
                 {
                     _dictionary.Protocol = _langFileDeserializerService.ParseDeviceTexts(deviceTextsStreamReader, SelectedLanguage);
                 }
 
-                using (StreamReader whitelabelTextsStreamReader = new StreamReader(_oSService.OpenAppFile(WhitelabelTextsPath)))
+                using (StreamReader whitelabelTextsStreamReader = new StreamReader(_osService.OpenAppFile(WhitelabelTextsPath)))
                 {
                     _dictionary.Whitelabel = _langFileDeserializerService.ParseDeviceTexts(whitelabelTextsStreamReader, SelectedLanguage);
                 }
@@ -149,14 +149,11 @@ namespace Evravan.Forms.Services
 
         private WebViewSource GetHtml(string name)
         {
-            string html;
-            HtmlWebViewSource html2;
             try
             {
-                html2 = new HtmlWebViewSource();
-                html = new System.IO.StreamReader(_oSService.OpenAppFile("Html/" + name)).ReadToEnd();
-                html2.Html = html;
-                return html2;
+                var htmlSource = new HtmlWebViewSource();
+                htmlSource.Html = new System.IO.StreamReader(_osService.OpenAppFile("Html/" + name)).ReadToEnd();
+                return htmlSource;
             }
             catch (Exception e)
             {

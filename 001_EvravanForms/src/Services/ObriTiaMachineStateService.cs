@@ -87,7 +87,7 @@ namespace Evravan.Forms.Services
         private static bool IsStateRunning(MachineState state, uint spsOutput1)
         {
             // Unlike the other checks, running also applies during self-commissioning.
-            return SpsOutput1Bi4IsSet(spsOutput1) && state != MachineState.fehlerstopp;
+            return SpsOutput1Bit4IsSet(spsOutput1) && state != MachineState.fehlerstopp;
         }
 
         private static bool IsStateRdy(MachineState state, uint spsOutput1)
@@ -116,7 +116,7 @@ namespace Evravan.Forms.Services
             return (spsOutput1 & 2) != 0;
         }
 
-        private static bool SpsOutput1Bi4IsSet(uint spsOutput1)
+        private static bool SpsOutput1Bit4IsSet(uint spsOutput1)
         {
             return (spsOutput1 & 16) != 0;
         }

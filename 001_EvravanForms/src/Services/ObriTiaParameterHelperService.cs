@@ -52,11 +52,11 @@ namespace Evravan.Forms.Services
         {
             if (ParameterIsNotNullAndIsInParameterUnitList(parameter))
             {
-                return ReturnPyhUnitFromTextFile(parameter);
+                return ReturnPhyUnitFromTextFile(parameter);
             }
             if (ParameterIsNotNullAndIsInParameterMappingList(parameter, _parameterUnitMappingList))
             {
-                return ReturnPyhUnitFromParameter(_parameterUnitMappingList[parameter.Index]);
+                return ReturnPhyUnitFromParameter(_parameterUnitMappingList[parameter.Index]);
             }
             return base.GetPhyUnit(parameter);
         }
@@ -68,7 +68,7 @@ namespace Evravan.Forms.Services
         /// Lookup failures produce an empty unit instead of an exception. The "\-" entry also means
         /// no unit.
         /// </summary>
-        private string ReturnPyhUnitFromTextFile(Parameter parameter)
+        private string ReturnPhyUnitFromTextFile(Parameter parameter)
         {
             try
             {

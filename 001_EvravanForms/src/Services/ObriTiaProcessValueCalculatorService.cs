@@ -40,9 +40,9 @@ namespace Evravan.Forms.Services
                         .Where(data => data.IsBit9Set())
                         .Select(_ => LanguageService.GetProtocol("ObriTia_ParameterUnit_NA")),
                     processValue2
-                        .CombineLatest(driveControlTwin.SpsOutput1, (pv1String, spsOut1) => (pv1String, spsOut1))
+                        .CombineLatest(driveControlTwin.SpsOutput1, (pv2String, spsOut1) => (pv2String, spsOut1))
                         .Where(tuple => !tuple.spsOut1.IsBit9Set())
-                        .Select(tuple => tuple.pv1String));
+                        .Select(tuple => tuple.pv2String));
             }
         }
     }

@@ -138,7 +138,7 @@ namespace Evravan.Forms.Services
             // returns the looked-up text even if its own PhyUnit would be hidden.
             if (ParameterIsNotNullAndIsInParameterMappingList(parameter, _parameterUnitMappingList))
             {
-                return ReturnPyhUnitFromParameter(_parameterUnitMappingList[parameter.Index]);
+                return ReturnPhyUnitFromParameter(_parameterUnitMappingList[parameter.Index]);
             }
             if (parameter == null || IsDontShowPhyUnit(parameter)) return string.Empty;
             return parameter.PhyUnit;
@@ -156,7 +156,7 @@ namespace Evravan.Forms.Services
         /// This blocks on .Result until both twin streams have emitted at least once, so it must
         /// not run where those streams need the calling thread.
         /// </summary>
-        protected string ReturnPyhUnitFromParameter(ushort idOfMappedParameter)
+        protected string ReturnPhyUnitFromParameter(ushort idOfMappedParameter)
         {
             var twin = IoC.Get<IDriveControlTwin>();
             // The lookup throws if the mapped index is missing from the parameter collection. A

@@ -38,7 +38,7 @@ namespace Evravan.Forms.Services
 
         public Task<PopupResult<float>> ShowInput(BasePopupParameterViewModel popupParameterViewModel)
         {
-            var taskcmpltnSrc = new TaskCompletionSource<PopupResult<float>>();
+            var taskCompletionSource = new TaskCompletionSource<PopupResult<float>>();
             var popup = new PopupInputViewWithHelpText(popupParameterViewModel);
 
             // The current page must implement IPopupPage, or the cast throws before anything is
@@ -50,21 +50,21 @@ namespace Evravan.Forms.Services
 
             popup.OnClickOK = new DelegateCommand(() =>
             {
-                taskcmpltnSrc.SetResult(new PopupResult<float> { Result = popup.Result });
+                taskCompletionSource.SetResult(new PopupResult<float> { Result = popup.Result });
                 popupPage.RemovePopup(popup);
                 popup.Dispose();
                 HideKeyboard();
             });
 
-            popup.OnClickCancel = new DelegateCommand(() => CancelCommand<float>(taskcmpltnSrc, popupPage, popup));
-            popup.OnClickOutside = new DelegateCommand(() => CancelCommand<float>(taskcmpltnSrc, popupPage, popup));
+            popup.OnClickCancel = new DelegateCommand(() => CancelCommand<float>(taskCompletionSource, popupPage, popup));
+            popup.OnClickOutside = new DelegateCommand(() => CancelCommand<float>(taskCompletionSource, popupPage, popup));
 
-            return taskcmpltnSrc.Task;
+            return taskCompletionSource.Task;
         }
 
         public Task<PopupResult<bool>> ShowControlWarning()
         {
-            var taskcmpltnSrc = new TaskCompletionSource<PopupResult<bool>>();
+            var taskCompletionSource = new TaskCompletionSource<PopupResult<bool>>();
             var popup = new PopupControlWarning();
 
             var popupPage = (IPopupPage)_currentPageService.Current;
@@ -72,21 +72,21 @@ namespace Evravan.Forms.Services
 
             popup.OnClickOK = new Command(() =>
             {
-                taskcmpltnSrc.SetResult(new PopupResult<bool> { Result = true });
+                taskCompletionSource.SetResult(new PopupResult<bool> { Result = true });
                 popupPage.RemovePopup(popup);
                 popup.Dispose();
                 HideKeyboard();
             }, () => false);
 
-            popup.OnClickCancel = new DelegateCommand(() => CancelCommand<bool>(taskcmpltnSrc, popupPage, popup));
-            popup.OnClickOutside = new DelegateCommand(() => CancelCommand<bool>(taskcmpltnSrc, popupPage, popup));
+            popup.OnClickCancel = new DelegateCommand(() => CancelCommand<bool>(taskCompletionSource, popupPage, popup));
+            popup.OnClickOutside = new DelegateCommand(() => CancelCommand<bool>(taskCompletionSource, popupPage, popup));
 
-            return taskcmpltnSrc.Task;
+            return taskCompletionSource.Task;
         }
 
         public Task<PopupResult<bool>> ShowSelfComissioning()
         {
-            var taskcmpltnSrc = new TaskCompletionSource<PopupResult<bool>>();
+            var taskCompletionSource = new TaskCompletionSource<PopupResult<bool>>();
             var popup = new PopupSelfComissioning();
 
             var popupPage = (IPopupPage)_currentPageService.Current;
@@ -94,20 +94,20 @@ namespace Evravan.Forms.Services
 
             popup.OnClickOK = new Command(() =>
             {
-                taskcmpltnSrc.SetResult(new PopupResult<bool> { Result = true });
+                taskCompletionSource.SetResult(new PopupResult<bool> { Result = true });
                 popupPage.RemovePopup(popup);
                 // Unlike the other OK handlers, this one does not hide the keyboard.
                 popup.Dispose();
             });
 
-            popup.OnClickCancel = new DelegateCommand(() => CancelCommand<bool>(taskcmpltnSrc, popupPage, popup));
-            popup.OnClickOutside = new DelegateCommand(() => CancelCommand<bool>(taskcmpltnSrc, popupPage, popup));
+            popup.OnClickCancel = new DelegateCommand(() => CancelCommand<bool>(taskCompletionSource, popupPage, popup));
+            popup.OnClickOutside = new DelegateCommand(() => CancelCommand<bool>(taskCompletionSource, popupPage, popup));
 
-            return taskcmpltnSrc.Task;
+            return taskCompletionSource.Task;
         }
         public Task<PopupResult<string>> ShowFileNameInput(string filename, string fileending)
         {
-            var taskcmpltnSrc = new TaskCompletionSource<PopupResult<string>>();
+            var taskCompletionSource = new TaskCompletionSource<PopupResult<string>>();
             var popup = new PopupInputView(filename, fileending)
             {
                 Title = _languageService.GetUI("Popup_Title_NameRecord"),
@@ -118,20 +118,20 @@ namespace Evravan.Forms.Services
 
             popup.OnClickOK = new DelegateCommand(() =>
             {
-                taskcmpltnSrc.SetResult(new PopupResult<string> { Result = popup.Result });
+                taskCompletionSource.SetResult(new PopupResult<string> { Result = popup.Result });
                 popupPage.RemovePopup(popup);
                 popup.Dispose();
                 HideKeyboard();
             });
 
-            popup.OnClickCancel = new DelegateCommand(() => CancelCommand<string>(taskcmpltnSrc, popupPage, popup));
-            popup.OnClickOutside = new DelegateCommand(() => CancelCommand<string>(taskcmpltnSrc, popupPage, popup));
+            popup.OnClickCancel = new DelegateCommand(() => CancelCommand<string>(taskCompletionSource, popupPage, popup));
+            popup.OnClickOutside = new DelegateCommand(() => CancelCommand<string>(taskCompletionSource, popupPage, popup));
 
-            return taskcmpltnSrc.Task;
+            return taskCompletionSource.Task;
         }
         public Task<PopupResult<bool>> ShowDeleteFileWarning()
         {
-            var taskcmpltnSrc = new TaskCompletionSource<PopupResult<bool>>();
+            var taskCompletionSource = new TaskCompletionSource<PopupResult<bool>>();
             var popup = new PopupDeleteView();
 
             var popupPage = (IPopupPage)_currentPageService.Current;
@@ -139,21 +139,21 @@ namespace Evravan.Forms.Services
 
             popup.OnClickOK = new DelegateCommand(() =>
             {
-                taskcmpltnSrc.SetResult(new PopupResult<bool> { Result = true });
+                taskCompletionSource.SetResult(new PopupResult<bool> { Result = true });
                 popupPage.RemovePopup(popup);
                 popup.Dispose();
                 HideKeyboard();
             });
 
-            popup.OnClickCancel = new DelegateCommand(() => CancelCommand<bool>(taskcmpltnSrc, popupPage, popup));
-            popup.OnClickOutside = new DelegateCommand(() => CancelCommand<bool>(taskcmpltnSrc, popupPage, popup));
+            popup.OnClickCancel = new DelegateCommand(() => CancelCommand<bool>(taskCompletionSource, popupPage, popup));
+            popup.OnClickOutside = new DelegateCommand(() => CancelCommand<bool>(taskCompletionSource, popupPage, popup));
 
-            return taskcmpltnSrc.Task;
+            return taskCompletionSource.Task;
         }
 
         public Task<PopupResult<bool>> ShowPassword(string password)
         {
-            var taskcmpltnSrc = new TaskCompletionSource<PopupResult<bool>>();
+            var taskCompletionSource = new TaskCompletionSource<PopupResult<bool>>();
             var popup = new PopupPasswordView();
 
             var popupPage = (IPopupPage)_currentPageService.Current;
@@ -180,16 +180,16 @@ namespace Evravan.Forms.Services
                 }
                 else
                 {
-                    taskcmpltnSrc.SetResult(new PopupResult<bool> { Result = true });
+                    taskCompletionSource.SetResult(new PopupResult<bool> { Result = true });
                     popupPage.RemovePopup(popup);
                     popup.Dispose();
                     HideKeyboard();
                 }
             });
-            popup.OnClickCancel = new DelegateCommand(() => CancelCommand<bool>(taskcmpltnSrc, popupPage, popup));
-            popup.OnClickOutside = new DelegateCommand(() => CancelCommand<bool>(taskcmpltnSrc, popupPage, popup));
+            popup.OnClickCancel = new DelegateCommand(() => CancelCommand<bool>(taskCompletionSource, popupPage, popup));
+            popup.OnClickOutside = new DelegateCommand(() => CancelCommand<bool>(taskCompletionSource, popupPage, popup));
 
-            return taskcmpltnSrc.Task;
+            return taskCompletionSource.Task;
         }
         /// <summary>
         /// Cancel never carries a result, so Result is default(T). Callers must check Canceled

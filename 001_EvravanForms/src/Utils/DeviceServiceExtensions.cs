@@ -7,18 +7,17 @@ namespace Evravan.Forms.Utils
     public static class DeviceServiceExtensions
     {
         /// <summary>
-        /// Runs a on the main thread and lets the caller await its result; an exception thrown by a
+        /// Runs func on the main thread and lets the caller await its result; an exception thrown by func
         /// is passed on to the returned task rather than lost on the UI thread.
         /// </summary>
-        public static Task<T> BeginInvokeOnMainThreadAsync<T>(this IDeviceService deviceService, Func<T> a)
+        public static Task<T> BeginInvokeOnMainThreadAsync<T>(this IDeviceService deviceService, Func<T> func)
         {
             var tcs = new TaskCompletionSource<T>();
             deviceService.BeginInvokeOnMainThread(() =>
             {
                 try
                 {
-                    T result = a();
-                    tcs.SetResult(result);
+                    tcs.SetResult(func());
                 }
                 catch (Exception ex)
                 {

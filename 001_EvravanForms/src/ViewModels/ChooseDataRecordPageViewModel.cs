@@ -80,7 +80,7 @@ namespace Evravan.Forms.ViewModels
                     .Subscribe(path => { 
                         // The delete command captures the path, which is also the key used to find
                         // the item again after deletion.
-                        Files.Add(new FileItemViewModel(){ Title = Path.GetFileNameWithoutExtension(path), Path = path, DeleteCommand = new DelegateCommand(async ()=> await DeleteFileCommand(path))});
+                        Files.Add(new FileItemViewModel(){ Title = Path.GetFileNameWithoutExtension(path), Path = path, DeleteCommand = new DelegateCommand(async ()=> await DeleteFile(path))});
                     }, e =>
                     {
                         // On error IsLoading is not reset, since the completion callback does not
@@ -94,7 +94,7 @@ namespace Evravan.Forms.ViewModels
             }
         }
 
-        private async Task DeleteFileCommand(string path)
+        private async Task DeleteFile(string path)
         {
             var result = await _popupService.ShowDeleteFileWarning();
             // Deletion goes ahead only if the user confirms the warning.
@@ -122,7 +122,7 @@ namespace Evravan.Forms.ViewModels
                     .Select(stream => _inveorFileHelperService.HandleInveorFile(stream, file.Title))
                     .Prepare(() => IsLoading = true)
                     .Schedule(CreateOn.NewThread)
-                    .Subscribe(path => {
+                    .Subscribe(_ => {
                     }, e =>
                     {
                         _logger.LogError(e, "Can't open file!");

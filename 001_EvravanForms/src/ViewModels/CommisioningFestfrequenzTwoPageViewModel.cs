@@ -118,9 +118,9 @@ namespace Evravan.Forms.ViewModels
         /// Adds at most one item, and only when the value is missing from the list, so a listed
         /// value is never duplicated.
         /// </summary>
-        private static void AddNotSelectableValueWhenNotInItems(Parameter parameter, Paraset paraset1, ICollection<DropDownParameterItemViewModel> items)
+        private static void AddNotSelectableValueWhenNotInItems(Parameter parameter, Paraset paraset, ICollection<DropDownParameterItemViewModel> items)
         {
-            var value = GetValue(parameter, paraset1);
+            var value = GetValue(parameter, paraset);
             if (items.Select(x => x.Index).Contains(value) == false)
             {
                 items.Add(new DropDownParameterItemViewModel{Index = value, CanChoose = false});

@@ -74,12 +74,12 @@ namespace Evravan.Forms.ViewModels
                 .Take(1)
                 .Subscribe(data =>
                 {
-                    var (parameterDic, paraset1) = data;
+                    var (parameterDic, paraset) = data;
                     // Each builder indexes parameterDic directly, so a missing key (5, 7, 25, 26
                     // or 41) throws inside the subscription instead of leaving a dropdown empty.
-                    CreateDropSollwertQuelle(parameterDic, paraset1);
-                    CreateDropStartStopQuelle(parameterDic, paraset1);
-                    CreateDropDrehRichtung(parameterDic, paraset1);
+                    CreateDropSollwertQuelle(parameterDic, paraset);
+                    CreateDropStartStopQuelle(parameterDic, paraset);
+                    CreateDropDrehRichtung(parameterDic, paraset);
                 });
 
             return Task.FromResult(0);
@@ -91,7 +91,7 @@ namespace Evravan.Forms.ViewModels
 
         private void CreateDropSollwertQuelle(IDictionary<int, Parameter> parameterDic, Paraset paraset1)
         {
-            var dropDownDic = new List<DropDownParameterItemViewModel>
+            var dropDownItems = new List<DropDownParameterItemViewModel>
             {
                 new DropDownParameterItemViewModel
                 {
@@ -124,9 +124,9 @@ namespace Evravan.Forms.ViewModels
 
             // Runs before the factory call so the extra item is part of the list the dropdown is
             // built from.
-            AddNotSelectableValueWhenNotInItems(parameterDic[5], paraset1, dropDownDic);
+            AddNotSelectableValueWhenNotInItems(parameterDic[5], paraset1, dropDownItems);
             DropSollwertQuelle =
-                _parameterFactory.CreateCustomItemsDropDownParameterViewModel(parameterDic[5], dropDownDic)
+                _parameterFactory.CreateCustomItemsDropDownParameterViewModel(parameterDic[5], dropDownItems)
                     .DependsOn(this, nameof(DropSollwertQuelle));
         }
 
@@ -149,7 +149,7 @@ namespace Evravan.Forms.ViewModels
 
         private void CreateDropStartStopQuelle(IDictionary<int, Parameter> parameterDic, Paraset paraset1)
         {
-            var dropDownDic = new List<DropDownParameterItemViewModel>
+            var dropDownItems = new List<DropDownParameterItemViewModel>
             {
                 new DropDownParameterItemViewModel {Index = 9},
                 new DropDownParameterItemViewModel {Index = 0},
@@ -158,22 +158,20 @@ namespace Evravan.Forms.ViewModels
                 new DropDownParameterItemViewModel {Index = 8, Execute = async paraset => {
                     // Choosing start/stop source 8 also writes 0 to parameter 41, the parameter
                     // behind the direction dropdown, so the two dropdowns are coupled.
-                    var result = await Twin.SetParameter(parameterDic[41], paraset, 0);
-
-                    return result;
+                    return await Twin.SetParameter(parameterDic[41], paraset, 0);
                 }},
                 new DropDownParameterItemViewModel {Index = 14},
             };
 
-            AddNotSelectableValueWhenNotInItems(parameterDic[7], paraset1, dropDownDic);
+            AddNotSelectableValueWhenNotInItems(parameterDic[7], paraset1, dropDownItems);
             DropStartStopQuelle =
-                _parameterFactory.CreateCustomItemsDropDownParameterViewModel(parameterDic[7], dropDownDic)
+                _parameterFactory.CreateCustomItemsDropDownParameterViewModel(parameterDic[7], dropDownItems)
                     .DependsOn(this, nameof(DropStartStopQuelle));
         }
 
         private void CreateDropDrehRichtung(IDictionary<int, Parameter> parameterDic, Paraset paraset)
         {
-            var dropDownDic = new List<DropDownParameterItemViewModel>
+            var dropDownItems = new List<DropDownParameterItemViewModel>
             {
                 new DropDownParameterItemViewModel {Index = 0},
                 new DropDownParameterItemViewModel {Index = 3},
@@ -181,9 +179,9 @@ namespace Evravan.Forms.ViewModels
                 new DropDownParameterItemViewModel {Index = 5},
             };
 
-            AddNotSelectableValueWhenNotInItems(parameterDic[41], paraset, dropDownDic);
+            AddNotSelectableValueWhenNotInItems(parameterDic[41], paraset, dropDownItems);
             DropDrehRichtung =
-                _parameterFactory.CreateCustomItemsDropDownParameterViewModel(parameterDic[41], dropDownDic)
+                _parameterFactory.CreateCustomItemsDropDownParameterViewModel(parameterDic[41], dropDownItems)
                 .DependsOn(this, nameof(DropDrehRichtung));
         }
 
@@ -201,10 +199,10 @@ namespace Evravan.Forms.ViewModels
         /// an unlisted value is still shown; when it already matches an item nothing is added, and
         /// duplicate indexes in the list are left as they are.
         /// </summary>
-        private static void AddNotSelectableValueWhenNotInItems(Parameter parameter, Paraset paraset1,
+        private static void AddNotSelectableValueWhenNotInItems(Parameter parameter, Paraset paraset,
             ICollection<DropDownParameterItemViewModel> items)
         {
-            var value = GetValue(parameter, paraset1);
+            var value = GetValue(parameter, paraset);
 
             if (!items.Select(x => x.Index).Contains(value))
             {

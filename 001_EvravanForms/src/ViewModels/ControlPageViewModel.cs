@@ -84,8 +84,7 @@ namespace Evravan.Forms.ViewModels
             {
                 // This maps back to the slider scale. Values outside the limits are clamped first,
                 // so the round trip is not exact once the limits narrow.
-                var mapped = Map(_actValue, _min, _max, -1000.0f, 1000.0f);
-                return mapped;
+                return Map(_actValue, _min, _max, -1000.0f, 1000.0f);
             }
         }
 
@@ -210,14 +209,14 @@ namespace Evravan.Forms.ViewModels
                 return;
             // This is a placeholder parameter that carries only the unit and a 0..1 range. The
             // real limits are set in UpdateLimits.
-            var tmp = new Parameter
+            var placeholderParameter = new Parameter
             {
                 PhyUnit = "Hz",
                 LimitLo = 0,
                 LimitHi = 1
             };
             CurrentValue =
-                _parameterFactory.CreateCustomPopupParameterViewModel(tmp, ParameterSetFunction);
+                _parameterFactory.CreateCustomPopupParameterViewModel(placeholderParameter, ParameterSetFunction);
             CurrentValue.Title = LanguageService.GetProtocol("actvalue_4Eh");
         }
 

@@ -82,7 +82,7 @@ namespace Evravan.Forms.ViewModels
 			this.OnPropertyChanges(x => x.CrashlyticsActivated).Subscribe(isActivated =>
 			{
 				_persistentStorageService.CrashlyticsActivated = isActivated;
-			}).DependsOn((IAdvancedDisposer)this, nameof(SubscribeCrashlyticsActivated));
+			}).DependsOn(this, nameof(SubscribeCrashlyticsActivated));
 		}
 	}
 }

@@ -75,7 +75,7 @@ namespace Evravan.Forms.ViewModels
 						IsLoading = false;
 					}
 				)
-				.DependsOn((IAdvancedDisposer)this, nameof(DeviceInfoPageViewModel));
+				.DependsOn(this, nameof(DeviceInfoPageViewModel));
 
 			return Task.FromResult(0);
 		}

@@ -116,7 +116,7 @@ namespace Evravan.Forms.ViewModels
 					if (isEnabled.IsTruthy()) btNotEnabledNotification.Hide();
 					else btNotEnabledNotification.Show();
 				})
-				.DependsOn((IAdvancedDisposer)this, nameof(CheckBluetoothEnabled));
+				.DependsOn(this, nameof(CheckBluetoothEnabled));
 		}
 
 		/// <summary>
@@ -137,7 +137,7 @@ namespace Evravan.Forms.ViewModels
 					device => BluetoothDevices.Add(device),
 					e => { _logger.LogError(e, "Error while discovering devices!"); IsLoading = false; },
 					() => IsLoading = false
-				).DependsOn((IAdvancedDisposer)this, nameof(DiscoverDevices));
+				).DependsOn(this, nameof(DiscoverDevices));
 		}
 
 		/// <summary>

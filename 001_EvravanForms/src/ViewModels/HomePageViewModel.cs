@@ -149,7 +149,7 @@ namespace Evravan.Forms.ViewModels
                 // Motor current gauge always starts at zero; only its upper bound depends on the
                 // parameter.
                 MotorstromParameter.Minimum = 0;
-                MotorstromParameter.Maximum = GetMotorPowerMaximum(pTuple.Item2);
+                MotorstromParameter.Maximum = GetMotorstromMaximum(pTuple.Item2);
 
                 // The frequency gauge is symmetric around zero, so negative actual frequencies
                 // stay on the scale.
@@ -162,7 +162,7 @@ namespace Evravan.Forms.ViewModels
         }
 
         /// <summary>
-        /// Parameter set one reads ValueAct; every other set reads ValueDef.
+        /// The ActValue set reads ValueAct; every other set reads ValueDef.
         /// </summary>
         static float GetValueForParaset(Evravan.Forms.Models.Parameter p, Evravan.Forms.Models.Paraset pSet)
             => pSet == Evravan.Forms.Models.Paraset.ActValue ? p.ValueAct : p.ValueDef;
@@ -188,7 +188,7 @@ namespace Evravan.Forms.ViewModels
         /// Headroom of half again the parameter value, rounded up to a whole ampere: 7.2 gives
         /// ceiling(10.8) = 11.
         /// </summary>
-        static double GetMotorPowerMaximum(float val)
+        static double GetMotorstromMaximum(float val)
             => Math.Ceiling(val * 1.5);
 
         /// <summary>

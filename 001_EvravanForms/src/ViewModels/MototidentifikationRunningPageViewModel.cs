@@ -98,7 +98,7 @@ namespace Evravan.Forms.ViewModels
             Twin.MachineStateObservable
                 .TakeUntilInclusive(x => x == MachineState.self_comissioning)
                 .Schedule(NextOn.NewThread)
-                .Subscribe((a) => { Logger.LogInformation($"1 Status: {a} - Connected: {Device.IsConnected}"); }, (e) => Logger.LogError(e, "Error while getting machine status!"),
+                .Subscribe((state) => { Logger.LogInformation($"1 Status: {state} - Connected: {Device.IsConnected}"); }, (e) => Logger.LogError(e, "Error while getting machine status!"),
                 () => 
                 {
                     SubscribeForStatusNotSelfCom();
@@ -113,7 +113,7 @@ namespace Evravan.Forms.ViewModels
             Twin.MachineStateObservable
                 .TakeUntilInclusive(x => x != MachineState.self_comissioning)
                 .Schedule(NextOn.NewThread)
-                .Subscribe((a) => { Logger.LogInformation($"2 Status: {a} - Connected: {Device.IsConnected}"); }, (e) =>
+                .Subscribe((state) => { Logger.LogInformation($"2 Status: {state} - Connected: {Device.IsConnected}"); }, (e) =>
                 {
                     Logger.LogError(e, "Error while waiting for connection reset!");
                     // Only a timeout leads to reconnecting; other errors end the wait and the page
@@ -165,7 +165,7 @@ namespace Evravan.Forms.ViewModels
             Twin.LoadParameter(371)
                 .SelectMany(_ => Twin.LoadParameter(372))
                 .Schedule(CreateOn.NewThread, NextOn.UI)
-                .Subscribe((a) => { Logger.LogWarning($"3 Status: {a} - Connected: {Device.IsConnected}"); }, (e) => Logger.LogError(e, "Error while loading new paramters!"),
+                .Subscribe((parameter) => { Logger.LogWarning($"3 Status: {parameter} - Connected: {Device.IsConnected}"); }, (e) => Logger.LogError(e, "Error while loading new paramters!"),
                 async () => 
                 {
                     await NavigationService.ClearStackAndNavigateAsync("CommissioningOnePage");

@@ -86,7 +86,7 @@ namespace Evravan.Forms.ViewModels
                 .Where(ExpertModeStatefulService.CanShowParameter)
                 .Select(parameter => parameter.GroupNumber)
                 .Distinct()
-                .Select(groupNumber => new ParameterGroupModel() { Title = GetParameterName(groupNumber), GroupNumber = groupNumber })
+                .Select(groupNumber => new ParameterGroupModel() { Title = GetParameterGroupName(groupNumber), GroupNumber = groupNumber })
                 .Schedule(NextOn.UI)
                 .Subscribe(
                     paramGroup => ParameterGroups.Add(paramGroup),
@@ -106,7 +106,7 @@ namespace Evravan.Forms.ViewModels
         /// Falls back to a plain label when the localized text is missing, e.g. group 3 becomes
         /// "Group 3".
         /// </summary>
-        private string GetParameterName(int groupNumber)
+        private string GetParameterGroupName(int groupNumber)
         {
             try
             {
@@ -125,22 +125,22 @@ namespace Evravan.Forms.ViewModels
         /// </summary>
         private Task DoOnMainThread(Action action)
         {
-            var tskCmpltnSrc = new TaskCompletionSource<bool>();
+            var taskCompletionSource = new TaskCompletionSource<bool>();
 
             _deviceService.BeginInvokeOnMainThread(() =>
             {
                 try
                 {
                     action();
-                    tskCmpltnSrc.TrySetResult(true);
+                    taskCompletionSource.TrySetResult(true);
                 }
                 catch (Exception e)
                 {
-                    tskCmpltnSrc.TrySetException(e);
+                    taskCompletionSource.TrySetException(e);
                 }
             });
 
-            return tskCmpltnSrc.Task;
+            return taskCompletionSource.Task;
         }
 
         private void ShowParametersForGroup(int groupNumber)

@@ -7,7 +7,7 @@ namespace Evravan.Forms.Views
         /// <summary>
         /// Defaults to Colors.Background, so a selected row looks unchanged until a color is set.
         /// </summary>
-        public static readonly BindableProperty SelectedColorProperty =
+        public static readonly BindableProperty SelectedBackgroundColorProperty =
             BindableProperty.Create(
                 nameof(SelectedBackgroundColor),
                 typeof(Color),
@@ -16,8 +16,8 @@ namespace Evravan.Forms.Views
         public Color SelectedBackgroundColor
         {
             // Reads the bound value, which may come from a style or binding.
-            get { return (Color)GetValue(SelectedColorProperty); }
-            set { SetValue(SelectedColorProperty, value); }
+            get { return (Color)GetValue(SelectedBackgroundColorProperty); }
+            set { SetValue(SelectedBackgroundColorProperty, value); }
         }
     }
 }

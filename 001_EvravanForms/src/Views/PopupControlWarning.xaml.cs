@@ -15,9 +15,9 @@ namespace Evravan.Forms.Views
         /// The bindable name matches the OnClickCancel wrapper, so XAML bindings and
         /// GetValue/SetValue refer to the same slot.
         /// </summary>
-        public static readonly BindableProperty CancelProperty = BindableProperty.Create("OnClickCancel", typeof(ICommand), typeof(PopupControlWarning), null, BindingMode.OneWay, null, CancelPropertyChanged);
+        public static readonly BindableProperty OnClickCancelProperty = BindableProperty.Create("OnClickCancel", typeof(ICommand), typeof(PopupControlWarning), null, BindingMode.OneWay, null, OnClickCancelPropertyChanged);
 
-        private static void CancelPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        private static void OnClickCancelPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var popup = (PopupControlWarning)bindable;    
             // The command only reaches the cancel button through this callback. Setting the
@@ -27,13 +27,13 @@ namespace Evravan.Forms.Views
 
         public ICommand OnClickCancel
         {
-            get => (ICommand)GetValue(CancelProperty);
-            set => SetValue(CancelProperty, value);
+            get => (ICommand)GetValue(OnClickCancelProperty);
+            set => SetValue(OnClickCancelProperty, value);
         }
 
-        public static readonly BindableProperty OkProperty = BindableProperty.Create("OnClickOK", typeof(ICommand), typeof(PopupControlWarning), null, BindingMode.OneWay, null, OkPropertyChanged);
+        public static readonly BindableProperty OnClickOKProperty = BindableProperty.Create("OnClickOK", typeof(ICommand), typeof(PopupControlWarning), null, BindingMode.OneWay, null, OnClickOKPropertyChanged);
 
-        private static void OkPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        private static void OnClickOKPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var popup = (PopupControlWarning)bindable;    
             popup.WarningOkButton.Command = (ICommand)newValue;
@@ -41,8 +41,8 @@ namespace Evravan.Forms.Views
 
         public ICommand OnClickOK
         {
-            get => (ICommand)GetValue(OkProperty);
-            set => SetValue(OkProperty, value);
+            get => (ICommand)GetValue(OnClickOKProperty);
+            set => SetValue(OnClickOKProperty, value);
         }
         #endregion
 

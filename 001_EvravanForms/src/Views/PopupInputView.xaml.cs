@@ -31,8 +31,6 @@ namespace Evravan.Forms.Views
             _fileName = fileName;
             _fileEnding = fileEnding;
 
-            // The returned string is discarded; the next call computes it again.
-            GetComplFilename(fileName, fileEnding);
             SetValueWithComplFilename();
 
             // Rx wrapper over Entry.TextChanged; unsubscribes from the event when the subscription
@@ -50,12 +48,12 @@ namespace Evravan.Forms.Views
 
             // Only edits made while the field has focus are validated, so programmatic text swaps
             // on focus and unfocus (bare name vs. name with extension) are never checked or
-            // stored. hasChanged is true when the new text is empty or holds an invalid file-name
+            // stored. isInvalid is true when the new text is empty or holds an invalid file-name
             // character.
-            IObservable<(bool hasChanged, TextChangedEventArgs)> 
+            IObservable<(bool isInvalid, TextChangedEventArgs args)> 
                 textChangeWhenFocused = from newAndOldValue in entryTextChanged
                                         where PopupEntry.IsFocused
-                                        select (hasChanged: ContainsInvalidChar(newAndOldValue.NewTextValue), newAndOldValue);
+                                        select (isInvalid: ContainsInvalidChar(newAndOldValue.NewTextValue), args: newAndOldValue);
 
             // On focus the field shows only _fileName so the user edits the bare name; on unfocus
             // it shows the name with its extension again.
@@ -92,10 +90,10 @@ namespace Evravan.Forms.Views
         /// Accepted text becomes both the working name and Result, so Result holds the bare name
         /// without extension.
         /// </summary>
-        void HandleValidInput(IObservable<(bool hasChanged, TextChangedEventArgs)> textChangeWhenFocusedObservable) =>
+        void HandleValidInput(IObservable<(bool isInvalid, TextChangedEventArgs args)> textChangeWhenFocusedObservable) =>
             textChangeWhenFocusedObservable
-                .Where(data => !data.hasChanged)
-                .Select(data => data.Item2.NewTextValue)
+                .Where(data => !data.isInvalid)
+                .Select(data => data.args.NewTextValue)
                 .Subscribe(newValue =>
                 {
                     _fileName = newValue;
@@ -109,10 +107,10 @@ namespace Evravan.Forms.Views
         /// TextChanged again; the old text passes validation, so the valid handler then runs and
         /// re-enables the confirm button.
         /// </summary>
-        void HandleInvalidInput(IObservable<(bool hasChanged, TextChangedEventArgs)> textChangeWhenFocusedObservable) =>
+        void HandleInvalidInput(IObservable<(bool isInvalid, TextChangedEventArgs args)> textChangeWhenFocusedObservable) =>
             textChangeWhenFocusedObservable
-                .Where(data => data.hasChanged)
-                .Select(data => GetOldValueOrEmpty(data.Item2.NewTextValue, data.Item2.OldTextValue))
+                .Where(data => data.isInvalid)
+                .Select(data => GetOldValueOrEmpty(data.args.NewTextValue, data.args.OldTextValue))
                 .Subscribe(oldValue =>
                 {
                     // For an empty field the revert target is empty, which re-triggers this

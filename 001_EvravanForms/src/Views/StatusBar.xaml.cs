@@ -27,13 +27,13 @@ namespace Evravan.Forms.Views
         {
             // The cast holds because the property is declared on StatusBar, so Forms only raises
             // this for StatusBar instances.
-            var overview = (StatusBar) bindable;
+            var statusBar = (StatusBar) bindable;
             // A null value returns early, so the bar keeps the previous background colour and
             // subtitle text rather than clearing them.
             if (newValue == null) return;
             var state = (MachineStateInfo) newValue;
-            overview.BackgroundColor = state.BgColor;
-            overview.StatusSubtitle.Text = state.Text;
+            statusBar.BackgroundColor = state.BgColor;
+            statusBar.StatusSubtitle.Text = state.Text;
         }
 
         public MachineStateInfo MachineStateInfo

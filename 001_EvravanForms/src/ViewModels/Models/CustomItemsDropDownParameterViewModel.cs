@@ -51,13 +51,13 @@ namespace Evravan.Forms.ViewModels.Models
                 .WhereNotNull()
                 .WithLatestFrom(
                     _driveControlTwin.ActiveParaSet,
-                    (item, param) => (item: item, param: param))
+                    (item, paraset) => (item: item, paraset: paraset))
                 .Where(data => !IndexIsSameAsParameter(data) || Items.Count(x => x.Index == data.item.Index) > 1)
                 .SelectMany(async data =>
                 {
-                    var paramSet = await SetParameter(data.item, data.param);
+                    var paramSet = await SetParameter(data.item, data.paraset);
                     if (paramSet)
-                        paramSet =    await data.item.Execute(data.param);
+                        paramSet =    await data.item.Execute(data.paraset);
                     return paramSet;
                 })
                 .WhereIsFalse()
@@ -67,7 +67,7 @@ namespace Evravan.Forms.ViewModels.Models
 
             //set parameter-value when other parameter is selected
             _paramterSubscription = _driveControlTwin.Parameter
-                .Select(p => p[(int)Parameter.Index]).CombineLatest(
+                .Select(p => p[Parameter.Index]).CombineLatest(
                     _driveControlTwin.ActiveParaSet,
                     (param, paraset) => (parameter: param, paraset: paraset))
                 .Schedule(NextOn.UI)
@@ -100,8 +100,7 @@ namespace Evravan.Forms.ViewModels.Models
 
         private async Task<bool> SetParameter(DropDownParameterItemViewModel pitem, Paraset paraset)
         {
-            var result = await _driveControlTwin.SetParameter(Parameter, paraset, pitem.Index).GetAwaiter();
-            return result;
+            return await _driveControlTwin.SetParameter(Parameter, paraset, pitem.Index);
         }
 
         private void SetItems()
@@ -129,7 +128,7 @@ namespace Evravan.Forms.ViewModels.Models
                 // The current selection is checked before the CanChoose filter, so an item that
                 // cannot be chosen can still become selected without being listed.
                 _itemSubscriptions.Add(Observable.Return(item)
-                    .CombineLatest(_driveControlTwin.ActiveParaSet, (itm, param) => (itm, param))
+                    .CombineLatest(_driveControlTwin.ActiveParaSet, (itm, paraset) => (itm, paraset))
                     .Take(1)
                     .Do(SetSelectedItem)
                     .Where(data => data.itm.CanChoose)
@@ -137,7 +136,7 @@ namespace Evravan.Forms.ViewModels.Models
             }
         }
         
-        private void SetSelectedItem((DropDownParameterItemViewModel itm, Paraset param) data)
+        private void SetSelectedItem((DropDownParameterItemViewModel itm, Paraset paraset) data)
         {
             if (IndexIsSameAsParameter(data))
                 SelectedItem = data.itm;

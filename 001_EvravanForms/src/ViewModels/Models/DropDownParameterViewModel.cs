@@ -15,9 +15,9 @@ namespace Evravan.Forms.ViewModels.Models
     /// </summary>
     public class DropDownParameterViewModel : AbstractParameterViewModel
     {
-        private readonly Services.IToast _errorToast;
-        private readonly Services.IParameterHelperService _parameterHelperService;
-        private readonly Services.IDriveControlTwin _driveControlTwin;
+        private readonly IToast _errorToast;
+        private readonly IParameterHelperService _parameterHelperService;
+        private readonly IDriveControlTwin _driveControlTwin;
         private readonly IDisposable _selectedItemSubscription;
         private IDisposable _paramterSubscription;
 
@@ -25,11 +25,11 @@ namespace Evravan.Forms.ViewModels.Models
 
         public DropDownParameterViewModel(
             Parameter parameter,
-            Services.ILanguageService languageService,
-            Services.IDriveControlTwin driveControlTwin,
-            Services.IToastService toastService,
-            Services.IParameterHelperService parameterHelperService,
-            Services.IExpertModeStatefulService expertModeStatefulService)
+            ILanguageService languageService,
+            IDriveControlTwin driveControlTwin,
+            IToastService toastService,
+            IParameterHelperService parameterHelperService,
+            IExpertModeStatefulService expertModeStatefulService)
             : base(parameter, languageService, expertModeStatefulService)
         {
             _driveControlTwin = driveControlTwin;
@@ -46,9 +46,9 @@ namespace Evravan.Forms.ViewModels.Models
             _selectedItemSubscription =
             this.OnPropertyChanges(vm => vm.SelectedItem)
                 .WhereNotNull()
-                .CombineLatest(_driveControlTwin.ActiveParaSet, (item, param) => (item, param))
+                .CombineLatest(_driveControlTwin.ActiveParaSet, (item, paraset) => (item, paraset))
                 .Where((data) => !IndexIsSameAsParameter(data))
-                .SelectMany((data) => SetParameter(data.item, data.param))
+                .SelectMany((data) => SetParameter(data.item, data.paraset))
                 .WhereIsFalse()
                 .LogError()
                 .Schedule(CreateOn.NewThread)
@@ -63,18 +63,18 @@ namespace Evravan.Forms.ViewModels.Models
             // list or the active set changes, the selection is matched again.
             _paramterSubscription = _driveControlTwin.Parameter
                                 .LogError()
-                                .Select((p) => p[(int)Parameter.Index])
+                                .Select((p) => p[Parameter.Index])
                                 .CombineLatest(_driveControlTwin.ActiveParaSet, 
-                                               (parameter1, paraset) => (parameter1, paraset))
+                                               (parameter, paraset) => (parameter, paraset))
                                 .Schedule(CreateOn.NewThread, NextOn.UI)
                                 .Subscribe((data) =>
                                 {
-                                    Parameter = data.Item1;
-                                    // The default parameter set reads ValueAct and any other set
+                                    Parameter = data.parameter;
+                                    // The ActValue set reads ValueAct and any other set
                                     // reads ValueDef. The value is cast to int, so 2.7 selects the
                                     // option with index 2. If no option matches, the selection is
                                     // null and no write is sent.
-                                    SelectedItem = Items.FirstOrDefault(x => x.Index == (int)(data.Item2 == default ? data.Item1.ValueAct : data.Item1.ValueDef));
+                                    SelectedItem = Items.FirstOrDefault(x => x.Index == (int)(data.paraset == Paraset.ActValue ? data.parameter.ValueAct : data.parameter.ValueDef));
                                 });
         }
 
@@ -83,7 +83,7 @@ namespace Evravan.Forms.ViewModels.Models
         /// value really changes.
         /// </summary>
         private bool IndexIsSameAsParameter((DropDownParameterItemViewModel, Paraset) data)
-            => data.Item1.Index == (int)(data.Item2 == default ? Parameter.ValueAct : Parameter.ValueDef);
+            => data.Item1.Index == (int)(data.Item2 == Paraset.ActValue ? Parameter.ValueAct : Parameter.ValueDef);
 
         private async Task<bool> SetParameter(DropDownParameterItemViewModel pitem, Paraset paraset)
             => await _driveControlTwin.SetParameter(Parameter, paraset, pitem.Index);
@@ -114,7 +114,7 @@ namespace Evravan.Forms.ViewModels.Models
                 .Schedule(NextOn.UI)
                 .Subscribe((activeParaSet) =>
                 {
-                    SelectedItem = Items.FirstOrDefault(x => x.Index == (int)(activeParaSet == default ? Parameter.ValueAct : Parameter.ValueDef));
+                    SelectedItem = Items.FirstOrDefault(x => x.Index == (int)(activeParaSet == Paraset.ActValue ? Parameter.ValueAct : Parameter.ValueDef));
                 });
         }
         private DropDownParameterItemViewModel _selectedItem;

@@ -17,20 +17,20 @@ namespace Evravan.Forms.ViewModels.Models
     /// </summary>
     public class PopupParameterViewModel : BasePopupParameterViewModel
     {
-        private readonly Services.IDriveControlTwin _driveControlTwin;
+        private readonly IDriveControlTwin _driveControlTwin;
         private IDisposable _popupSubscription;
         private readonly IDisposable _actParasetSubscription;
         private readonly BehaviorSubject<Unit> _parameterValueChanged = new BehaviorSubject<Unit>(Unit.Default);
 
         public PopupParameterViewModel(
             Parameter parameter,
-            Services.ILanguageService languageService,
-            Services.IPopupService popupService,
-            Services.IInputValidation inputValidation,
-            Services.IToastService toastService,
-            Services.IDriveControlTwin driveControlTwin,
-            Services.IExpertModeStatefulService expertModeStatefulService,
-            Services.IParameterHelperService parameterHelperService)
+            ILanguageService languageService,
+            IPopupService popupService,
+            IInputValidation inputValidation,
+            IToastService toastService,
+            IDriveControlTwin driveControlTwin,
+            IExpertModeStatefulService expertModeStatefulService,
+            IParameterHelperService parameterHelperService)
             : base(parameter, languageService, inputValidation, expertModeStatefulService, parameterHelperService)
         {
             _driveControlTwin = driveControlTwin;
@@ -50,17 +50,17 @@ namespace Evravan.Forms.ViewModels.Models
                               .WhereIsFalse()
                               .LogError()
                               .Schedule(CreateOn.NewThread)
-                              .Subscribe((a) => errorToast.Show(), (a) => errorToast.Show());
+                              .Subscribe((_) => errorToast.Show(), (_) => errorToast.Show());
             });
-            var pc = driveControlTwin.Parameter
-                .Select((p) => p[(int)parameter.Index]);
-            // Refreshes ActValue on every parameter or active-set change. The default set shows
+            var parameterChanges = driveControlTwin.Parameter
+                .Select((p) => p[parameter.Index]);
+            // Refreshes ActValue on every parameter or active-set change. The ActValue set shows
             // ValueAct and other sets show ValueDef. Value is computed, so its change is raised by
             // hand.
-            _actParasetSubscription = _driveControlTwin.ActiveParaSet.CombineLatest(pc, (paraset, parameter1) => (paraset, parameter1)).Schedule(NextOn.UI).Subscribe((data) =>
+            _actParasetSubscription = _driveControlTwin.ActiveParaSet.CombineLatest(parameterChanges, (paraset, deviceParameter) => (paraset, deviceParameter)).Schedule(NextOn.UI).Subscribe((data) =>
             {
-                Parameter = data.Item2;
-                ActValue = data.Item1 == default ? data.Item2.ValueAct : data.Item2.ValueDef;
+                Parameter = data.deviceParameter;
+                ActValue = data.paraset == Paraset.ActValue ? data.deviceParameter.ValueAct : data.deviceParameter.ValueDef;
                 RaisePropertyChanged("Value");
             });
         }

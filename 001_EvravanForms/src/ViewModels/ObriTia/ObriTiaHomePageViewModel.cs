@@ -320,7 +320,7 @@ namespace Evravan.Forms.ViewModels.ObriTia
 
             var tillService =
                 maintenance_cycle -
-                GetTotalHoursFromSeconds((float)operatingData.betriebs_zeit);
+                GetTotalHoursFromSeconds(operatingData.betriebs_zeit);
 
             timeTillService.Value = $"{tillService} h";
         }
@@ -328,7 +328,7 @@ namespace Evravan.Forms.ViewModels.ObriTia
         private void SetTimeActive(OperatingData operatingData)
         {
             timeActive.Value =
-                $"{GetTotalHoursFromSeconds((float)operatingData.betriebs_zeit)} h";
+                $"{GetTotalHoursFromSeconds(operatingData.betriebs_zeit)} h";
         }
 
         /// <summary>
@@ -349,36 +349,36 @@ namespace Evravan.Forms.ViewModels.ObriTia
         {
             // Start handshake, first half: waits for the first SPS output frame with bit 2 set,
             // meaning the drive has acknowledged the start request.
-            var p1Set = Twin.SpsOutput1.Where(data => data.IsBit2Set()).Take(1);
+            var bitSet = Twin.SpsOutput1.Where(data => data.IsBit2Set()).Take(1);
 
             // Second half of the handshake: only after bit 2 has been seen set, waits for it to
             // clear again. Watching for the clear bit without that ordering could match a stale
             // frame sent before the request.
-            var p2Set = p1Set
+            var bitCleared = bitSet
                 .SelectMany(_ => Twin.SpsOutput1.Where(data => !data.IsBit2Set()).Take(1));
 
             // Sequence: write the start code, wait for the bit to be set, write the confirm code,
             // then wait for the bit to clear. Skipping the confirm write leaves the bit set, so
             // the second wait would never complete.
             return Observable.FromAsync(() => Twin.SetSpsInput1(StartCommandCode))
-                .CombineLatest(p1Set, (_, __) => Unit.Default)
+                .CombineLatest(bitSet, (_, __) => Unit.Default)
                 .SelectMany(_ => Twin.SetSpsInput1(ConfirmHandshakeCommandCode))
-                .CombineLatest(p2Set, (_, __) => Unit.Default)
+                .CombineLatest(bitCleared, (_, __) => Unit.Default)
                 .Select(_ => true).LogError();
         }
 
         private IObservable<bool> SendStop()
         {
             // Same handshake as SendStart, but stop is acknowledged on bit 3 instead of bit 2.
-            var p1Set = Twin.SpsOutput1.Where(data => data.IsBit3Set()).Take(1);
+            var bitSet = Twin.SpsOutput1.Where(data => data.IsBit3Set()).Take(1);
 
-            var p2Set = p1Set
+            var bitCleared = bitSet
                 .SelectMany(_ => Twin.SpsOutput1.Where(data => !data.IsBit3Set()).Take(1));
 
             return Observable.FromAsync(() => Twin.SetSpsInput1(StopCommandCode))
-                .CombineLatest(p1Set, (_, __) => Unit.Default)
+                .CombineLatest(bitSet, (_, __) => Unit.Default)
                 .SelectMany(_ => Twin.SetSpsInput1(ConfirmHandshakeCommandCode))
-                .CombineLatest(p2Set, (_, __) => Unit.Default)
+                .CombineLatest(bitCleared, (_, __) => Unit.Default)
                 .Select(_ => true).LogError();
         }
 

@@ -71,7 +71,7 @@ namespace Evravan.Forms.ViewModels.ObriTia
         {
             // Take(1) builds the dropdowns from the first parameter snapshot only; if that
             // snapshot lacks any of the three indexes, Where drops it and the page never fills in.
-            DisposerExtensions.DependsOn(Twin.Parameter
+            Twin.Parameter
                               .Schedule(CreateOn.NewThread, NextOn.UI)
                               .Take(1)
                               .Where(p => p.ContainsKey(PowerUnitParameterIndex) &&
@@ -92,8 +92,8 @@ namespace Evravan.Forms.ViewModels.ObriTia
                                   SubscribeInletPressureUnitChanges();
                                   SubscribeOutletPressureUnitChanges();
                               },
-                                e => Logger.LogError(e, "Error getting parameters!")),
-                              this, nameof(SubscribeParameters));
+                                e => Logger.LogError(e, "Error getting parameters!"))
+                              .DependsOn(this, nameof(SubscribeParameters));
         }
 
         /// <summary>
@@ -101,12 +101,12 @@ namespace Evravan.Forms.ViewModels.ObriTia
         /// parameters; SelectMany lets reloads from quick changes overlap.
         /// </summary>
         private void SubscribeInletPressureUnitChanges() => 
-            DisposerExtensions.DependsOn(InletPressureUnit.OnPropertyChanges(x => x.SelectedItem)
+            InletPressureUnit.OnPropertyChanges(x => x.SelectedItem)
                                   .Delay(TimeSpan.FromMilliseconds(200))
                                   .SelectMany(_ => LoadParametersForInletPressureUnit())
                                   .Subscribe(_ => { },
-                                     e => Logger.LogError(e, "Error while setting inlet pressure unit!")),
-                                     this, nameof(SubscribeInletPressureUnitChanges));
+                                     e => Logger.LogError(e, "Error while setting inlet pressure unit!"))
+                                     .DependsOn(this, nameof(SubscribeInletPressureUnitChanges));
 
         /// <summary>
         /// Loads run one after another; a failure stops the rest and ends the subscription through
@@ -129,12 +129,12 @@ namespace Evravan.Forms.ViewModels.ObriTia
         /// Same pattern as the inlet dropdown, for the outlet pressure unit.
         /// </summary>
         private void SubscribeOutletPressureUnitChanges() =>
-            DisposerExtensions.DependsOn(OutletPressureUnit.OnPropertyChanges(x => x.SelectedItem)
+            OutletPressureUnit.OnPropertyChanges(x => x.SelectedItem)
                                    .Delay(TimeSpan.FromMilliseconds(200))
                                    .SelectMany(_ => LoadParametersForOutletPressureUnit())
                                    .Subscribe(_ => { },
-                                      e => Logger.LogError(e, "Error while setting pressure unit!")),
-                                      this, nameof(SubscribeOutletPressureUnitChanges));
+                                      e => Logger.LogError(e, "Error while setting pressure unit!"))
+                                      .DependsOn(this, nameof(SubscribeOutletPressureUnitChanges));
 
         private async Task<Unit> LoadParametersForOutletPressureUnit() 
         {
