@@ -46,7 +46,7 @@ namespace Evravan.Forms.Services
         /// </summary>
         protected virtual bool CanShowHmiParameter(HmiParameterIndex idx, IDriveControlTwin twin)
         {
-            return twin.HmiParameter.Any(p => p.Index == (ushort)(int)idx && _expertModeStatefulService.CanShowParameter(p));
+            return twin.HmiParameter.Any(p => p.Index == (ushort)idx && _expertModeStatefulService.CanShowParameter(p));
         }
         public virtual IEnumerable<BaseNavigationItemModel> GetItems()
         {

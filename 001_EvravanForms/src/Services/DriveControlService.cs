@@ -99,8 +99,7 @@ namespace Evravan.Forms.Services
             var telegram = _telegramService.CreateRDTableTelegram(TabIndex.CONVERTERSTATUS);
             var response = await Send(telegram);
             CheckSpError(response);
-            var parsedData = response.ParseMachineState(0);
-            return parsedData;
+            return response.ParseMachineState(0);
         }
 
         public async Task<ApplType> GetApplType()
@@ -109,8 +108,7 @@ namespace Evravan.Forms.Services
             CheckBtDevice();
             var telegram = _telegramService.CreateRDTableTelegram(TabIndex.MODULE);
             var response = await Send(telegram);
-            var parsedData = response.ParseApplType(0);
-            return parsedData;
+            return response.ParseApplType(0);
         }
 
         public async Task<LOCDataIn> GetProcessDataApplication()
@@ -120,8 +118,7 @@ namespace Evravan.Forms.Services
             var telegram = _telegramService.CreateRDTableTelegram(TabIndex.PROCESS_APPLIKATION);
             var response = await Send(telegram);
             CheckSpError(response);
-            var parsedData = new LOCDataIn(response, 0);
-            return parsedData;
+            return new LOCDataIn(response, 0);
         }
 
         public async Task<DataFromPs> GetProcessDataPower()
@@ -131,8 +128,7 @@ namespace Evravan.Forms.Services
             var telegram = _telegramService.CreateRDTableTelegram(TabIndex.PROCESS_POWER);
             var response = await Send(telegram);
             CheckSpError(response);
-            var parsedData = new DataFromPs(response, 0);
-            return parsedData;
+            return new DataFromPs(response, 0);
         }
 
         public async Task<OperatingData> GetDeviceInfosOperatingData()
@@ -142,8 +138,7 @@ namespace Evravan.Forms.Services
             var telegram = _telegramService.CreateRDTableTelegram(TabIndex.DEVICEINFO_OPERATINGDATA);
             var response = await Send(telegram);
             CheckSpError(response);
-            var parsedData = new OperatingData(response, 0);
-            return parsedData;
+            return new OperatingData(response, 0);
         }
 
         public async Task<EOLdata> GetDeviceInfosEOL()
@@ -153,8 +148,7 @@ namespace Evravan.Forms.Services
             var telegram = _telegramService.CreateRDTableTelegram(TabIndex.DEVICEINFO_EOL);
             var response = await Send(telegram);
             CheckSpError(response);
-            var parsedData = new EOLdata(response, 0);
-            return parsedData;
+            return new EOLdata(response, 0);
         }
 
         public async Task<VersionSW> GetDeviceInfosSW()
@@ -164,8 +158,7 @@ namespace Evravan.Forms.Services
             var telegram = _telegramService.CreateRDTableTelegram(TabIndex.DEVICEINFO_SW);
             var response = await Send(telegram);
             CheckSpError(response);
-            var parsedData = new VersionSW(response, 0);
-            return parsedData;
+            return new VersionSW(response, 0);
         }
 
         /// <summary>
@@ -188,8 +181,7 @@ namespace Evravan.Forms.Services
             var telegram = _telegramService.CreateWRRDTableTelegram(tabIndex: TabIndex.ERROR_HISTORY, data: data, receiveData: true);
             var response = await Send(telegram);
             CheckSpError(response);
-            var parsedData = new ErrorInfo(response, 0);
-            return parsedData;
+            return new ErrorInfo(response, 0);
         }
 
         public async Task<uint> GetSpsInput1()
@@ -323,8 +315,7 @@ namespace Evravan.Forms.Services
 
             // On an error reply this returns Paraset.ActValue. Otherwise a first byte of 1 maps to
             // ActValue and every other byte maps to DefValue.
-            var result = HasError(response) ? Paraset.ActValue : response[0] == 1 ? Paraset.ActValue : Paraset.DefValue;
-            return result;
+            return HasError(response) ? Paraset.ActValue : response[0] == 1 ? Paraset.ActValue : Paraset.DefValue;
         }
 
         /// <summary>
@@ -489,7 +480,7 @@ namespace Evravan.Forms.Services
             {
                 // The tables are read one after another. Any failure is logged and ends in a null
                 // result instead of an exception.
-                var cOpData = new CustomOperatingData
+                return new CustomOperatingData
                 {
                     f_soll = await GetFloatFromTabIndex(TabIndex.FrequenzSollwert),
                     drehzahl_u_min = await GetFloatFromTabIndex(TabIndex.DrehzahlIstwert),
@@ -499,8 +490,6 @@ namespace Evravan.Forms.Services
                     bus_steuerwort = await GetBytesFromTabIndex(TabIndex.FeldbusSteuerwort), //controlword, word, 2 bytes
                     bus_statuswort = await GetBytesFromTabIndex(TabIndex.FeldbusStatuswort) //StatWordPayload
                 };
-
-                return cOpData;
             }
             catch (Exception e)
             {
@@ -523,8 +512,7 @@ namespace Evravan.Forms.Services
         private async Task<byte[]> GetBytesFromTabIndex(ushort index)
         {
             var telegram = _telegramService.CreateRDTableTelegram(index);
-            var response = await Send(telegram);
-            return response;
+            return await Send(telegram);
         }
 
         private void CheckBtDevice()
@@ -612,7 +600,7 @@ namespace Evravan.Forms.Services
             _logger.LogInformation("ConfirmErrors called");
             CheckBtDevice();
             var telegram = _telegramService.CreateWRTableTelegram(tabIndex: TabIndex.ERROR_CONFIRM,
-                data: new byte[] {Convert.ToByte(1)});
+                data: new byte[] {1});
             var response = await Send(telegram);
             // Success here means an empty reply payload.
             return response.Length == 0;

@@ -24,10 +24,6 @@ namespace Evravan.Forms.Services
     /// </summary>
     public class DriveControlTwin : AbstractDriveControlTwin, IDriveControlTwin
     {
-        /// <summary>
-        /// Not referenced below; the calls pass CreateOn.TaskPool directly.
-        /// </summary>
-        private const CreateOn Create = CreateOn.TaskPool;
         private readonly ILogger _logger;
         private readonly IIntervalService _intervalService;
         private DateTime _operatingDataWasSet;
@@ -99,11 +95,11 @@ namespace Evravan.Forms.Services
         private readonly List<Parameter> _hmiParmater = new List<Parameter>();
 
         /// <summary>
-        /// 65 + 475 = 540, the number of progress ticks in ReadData: 26 single reads, Login, 512
+        /// 540, the number of progress ticks in ReadData: 26 single reads, Login, 512
         /// parameter reads and Logout. The last tick therefore reports 540/540 = 1.0. Change this
         /// if steps are added or removed.
         /// </summary>
-        const double totalSteps = 65 + 475;
+        const double totalSteps = 26 + 1 + 512 + 1;
 
         public DriveControlTwin(ILogger logger, IDriveControlService driveControl, IIntervalService intervalService, IConstants constants) : base(driveControl, constants)
         {
@@ -410,7 +406,7 @@ namespace Evravan.Forms.Services
                 {
                     // A failed write leaves the cache and the subject untouched.
                     if (!success) return;
-                    _parameter[(int)parameter.Index] = newParameter;
+                    _parameter[parameter.Index] = newParameter;
                     // Pushes the same dictionary instance again, so subscribers see every cached
                     // parameter, not just the changed one.
                     _parameterDicSubject.OnNext(_parameter); //parameter must be updated
@@ -777,7 +773,7 @@ namespace Evravan.Forms.Services
         private long CalculateZeitAmNetz(OperatingData oData)
         {
             var elapsed = DateTime.Now - _operatingDataWasSet;
-            return (long)oData.netz_betriebs_zeit + Convert.ToInt64(elapsed.TotalSeconds);
+            return oData.netz_betriebs_zeit + Convert.ToInt64(elapsed.TotalSeconds);
         }
 
     }

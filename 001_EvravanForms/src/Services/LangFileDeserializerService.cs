@@ -65,8 +65,7 @@ namespace Evravan.Forms.Services
         {
             var header = csv.Context.HeaderRecord;
             var mapping = CreateIndexMapping(header);
-            var index = mapping[lang];
-            return index;
+            return mapping[lang];
         }
 
         private IDictionary<SupportedLanguage, int> CreateIndexMapping(string[] header)

@@ -94,7 +94,7 @@ namespace Evravan.Forms.Services
                 // CombineLatest emits nothing until analog data, the parameter map and the active
                 // set have each produced a value. After that, a change in any of them recomputes
                 // the string.
-                var processValue1 = driveControlTwin
+                return driveControlTwin
                     .InfoAnalogInOut
                     .CombineLatest(driveControlTwin.Parameter, (data, parameters) => (data, parameters))
                     .CombineLatest(driveControlTwin.ActiveParaSet, (tuple, paraset) => (tuple.data, tuple.parameters, paraset))
@@ -103,7 +103,6 @@ namespace Evravan.Forms.Services
                         var (data, parameters, paraset) = tuple;
                         return GetProcessValue1String(data, parameters, paraset);
                     });
-                return processValue1;
             }
         }
 
@@ -140,7 +139,7 @@ namespace Evravan.Forms.Services
 
                 // This is the same pipeline as process value 1, but it reads the second analog
                 // input.
-                var processValue2 = driveControlTwin
+                return driveControlTwin
                     .InfoAnalogInOut
                     .CombineLatest(driveControlTwin.Parameter, (data, parameters) => (data, parameters))
                     .CombineLatest(driveControlTwin.ActiveParaSet, (tuple, paraset) => (tuple.data, tuple.parameters, paraset))
@@ -149,7 +148,6 @@ namespace Evravan.Forms.Services
                         var (data, parameters, paraset) = tuple;
                         return GetProcessValue2String(data, parameters, paraset);
                     });
-                return processValue2;
             }
         }
 

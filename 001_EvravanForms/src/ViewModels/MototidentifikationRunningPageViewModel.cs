@@ -26,7 +26,7 @@ namespace Evravan.Forms.ViewModels
         /// </summary>
         public DelegateCommand CancelCommand => new DelegateCommand(async () => await NavigationService.ClearStackAndNavigateAsync("CommissioningOnePage"));
 
-        public MototidentifikationRunningPageViewModel(ILogger logger, ILanguageService languageService, ICustomNavigationService navigationService, IDriveControlTwin twin, Services.IToastService toastService, IMachineStateService machineStateService, IIntervalService intervalService) : base(logger, languageService, navigationService, twin, toastService, machineStateService)
+        public MototidentifikationRunningPageViewModel(ILogger logger, ILanguageService languageService, ICustomNavigationService navigationService, IDriveControlTwin twin, IToastService toastService, IMachineStateService machineStateService, IIntervalService intervalService) : base(logger, languageService, navigationService, twin, toastService, machineStateService)
         {
             _intervalService = intervalService;
             _errorToast = toastService.CreateError(languageService.GetUI("Error_Title_Common"), languageService.GetUI("Motoridentifikation_Error"));

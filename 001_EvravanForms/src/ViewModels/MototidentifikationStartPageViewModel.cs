@@ -13,7 +13,7 @@ namespace Evravan.Forms.ViewModels
     {
         public DelegateCommand NextCommand => new DelegateCommand(async () => await NavigationService.NavigateAsync("MototidentifikationStatusPage"));
 
-        public MototidentifikationStartPageViewModel(ILogger logger, ILanguageService languageService, ICustomNavigationService navigationService, IDriveControlTwin twin, Services.IToastService toastService, IMachineStateService machineStateService) : base(logger, languageService, navigationService, twin, toastService, machineStateService)
+        public MototidentifikationStartPageViewModel(ILogger logger, ILanguageService languageService, ICustomNavigationService navigationService, IDriveControlTwin twin, IToastService toastService, IMachineStateService machineStateService) : base(logger, languageService, navigationService, twin, toastService, machineStateService)
         {
         }
 

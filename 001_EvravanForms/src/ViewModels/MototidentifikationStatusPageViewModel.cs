@@ -39,7 +39,7 @@ namespace Evravan.Forms.ViewModels
             private set => SetProperty(ref _ready, value);
         }
 
-        public MototidentifikationStatusPageViewModel(ILogger logger, ILanguageService languageService, ICustomNavigationService navigationService, IDriveControlTwin twin, Services.IToastService toastService, IPopupService popupService, IMachineStateService machineStateService) : base(logger, languageService, navigationService, twin, toastService, machineStateService)
+        public MototidentifikationStatusPageViewModel(ILogger logger, ILanguageService languageService, ICustomNavigationService navigationService, IDriveControlTwin twin, IToastService toastService, IPopupService popupService, IMachineStateService machineStateService) : base(logger, languageService, navigationService, twin, toastService, machineStateService)
         {
             _popupService = popupService;
         }

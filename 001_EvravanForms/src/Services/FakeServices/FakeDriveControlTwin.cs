@@ -212,7 +212,7 @@ namespace Evravan.Forms.Services.FakeServices
                 {
                     // This throws if no parameters have been loaded. An index not yet in the
                     // dictionary is added.
-                    _parameterSubject.Value[(int) p.Index] = p;
+                    _parameterSubject.Value[p.Index] = p;
                     _parameterSubject.OnNext(_parameterSubject.Value);
                 });
         }

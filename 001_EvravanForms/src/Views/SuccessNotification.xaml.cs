@@ -3,7 +3,7 @@ using Xamarin.Forms.Xaml;
 
 namespace Evravan.Forms.Views {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
-	public partial class SuccessNotification : global::Xamarin.Forms.ContentView, global::Evravan.Forms.Views.INotificationView  {
+	public partial class SuccessNotification : ContentView, INotificationView  {
 		public SuccessNotification() {
 			// This must run before any property is set. The changed callbacks below write to
 			// TitleLabel, DescriptionLabel, TappedNotification and TappedClose, which are only
