@@ -13,9 +13,7 @@ namespace Evravan.Forms.Services
 
         public override List<XElement> Create(TwinData twinData)
         {
-            var parameters = new List<XElement>();
-
-            return parameters;
+            return new List<XElement>();
         }
 
         private IEnumerable<XElement> GetProperties(object parameter)

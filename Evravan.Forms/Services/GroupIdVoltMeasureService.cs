@@ -16,9 +16,7 @@ namespace Evravan.Forms.Services
         /// </summary>
         public override List<XElement> Create(TwinData twinData)
         {
-            var elements = new List<XElement>();
-
-            return elements;
+            return new List<XElement>();
         }
 
         public override void Create(IList<XElement> elements, TwinData twinData)

@@ -45,9 +45,8 @@ namespace Evravan.Forms.ViewModels
         public override async Task StartAsync(INavigationParameters parametes)
         {
             // Key 8 holds the enable method; its items are indexed below by position.
-            var parameter = await Twin.Parameter.Take(1).Select(p => p[8]) // Parameter P430 E00.8 EnableMethod (Freigabemethode)
+            var parameter = await Twin.Parameter.Take(1).Select(p => p[8]); // Parameter P430 E00.8 EnableMethod (Freigabemethode)
                                                                            // für zwei Parlist unterschiedlich; bei Festfrequenzenbetreib E00.21 - und bei Frequenzstellbetrieb E00.20 verwendbar 
-                .GetAwaiter(); 
 
             // The parameter view model is not exposed as a property; it is only used to write the
             // value when Next is pressed.
