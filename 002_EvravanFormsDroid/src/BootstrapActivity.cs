@@ -29,10 +29,10 @@ namespace Evravan.Forms.Droid
     /// </summary>
     [Activity(ScreenOrientation = ScreenOrientation.Portrait, Icon = "@drawable/icon", ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation, Theme = "@style/splashscreen", MainLauncher = true, NoHistory = false)]
     [IntentFilter(
-        new[] { Intent.ActionSend, Intent.ActionView, Intent.ActionEdit, Intent.ActionPick, Intent.ActionRun, Intent.ActionSearch, Intent.ActionView },
+        new[] { Intent.ActionSend, Intent.ActionView, Intent.ActionEdit, Intent.ActionPick, Intent.ActionRun, Intent.ActionSearch },
         Categories = new[] { Intent.CategoryDefault, Intent.CategoryBrowsable, Intent.CategoryLauncher, Intent.CategoryOpenable },
         DataMimeType = "application/octet-stream",
-        DataPathPatterns = new [] { ".*\\.vsdplus", ".*\\.vsdplus" },
+        DataPathPatterns = new [] { CoreConstants.DataPathsLow, CoreConstants.DataPathsUp },
         DataScheme = "",
         DataHost = "*")]
     public class BootstrapActivity : FormsAppCompatActivity
@@ -54,7 +54,7 @@ namespace Evravan.Forms.Droid
             ActivateLocation = 123,
             CoarseLoactionPermission = 42,
             ReadExternalStoragePermission = 5,
-            WriteExternalStorageermission = 1001,
+            WriteExternalStoragePermission = 1001,
             BluetoothScan = 2001,
             BluetoothConnect = 2002
         }
@@ -157,8 +157,8 @@ namespace Evravan.Forms.Droid
             }
             else
             {
-                var st = (BluetoothManager)this.GetSystemService(BluetoothService);
-                bluetoothAdapter = st?.Adapter;
+                var bluetoothManager = (BluetoothManager)this.GetSystemService(BluetoothService);
+                bluetoothAdapter = bluetoothManager?.Adapter;
             }
 
 
@@ -227,7 +227,7 @@ namespace Evravan.Forms.Droid
 
         public Task<bool> HasWriteExternalStoragePermission()
         {
-            return this.RequestPermission(Android.Manifest.Permission.WriteExternalStorage, "Permission_Rd_Description", (int)PermissionRequestId.WriteExternalStorageermission);
+            return this.RequestPermission(Android.Manifest.Permission.WriteExternalStorage, "Permission_Rd_Description", (int)PermissionRequestId.WriteExternalStoragePermission);
         }
 
         public async Task<bool> HasBluetoothPermission()
@@ -306,7 +306,7 @@ namespace Evravan.Forms.Droid
             }
             while (this._startActivityRequests[requestCode].TryDequeue(out var tcs))
             {
-                tcs.SetResult((int)resultCode == (int)Result.Ok);
+                tcs.SetResult(resultCode == Result.Ok);
             }
         }
 

@@ -161,9 +161,9 @@ namespace Evravan.Forms.Droid.Bluetooth
             // copy.
             if (offset != 0 || count != buffer.Length)
             {
-                var buffer2 = new byte[count];
-                Array.Copy(buffer, offset, buffer2, 0, count);
-                buffer = buffer2;
+                var slice = new byte[count];
+                Array.Copy(buffer, offset, slice, 0, count);
+                buffer = slice;
             }
 
             // Completes once handed to Transmit; delivery is signalled later through

@@ -22,14 +22,14 @@ namespace Evravan.Forms.Droid.CustomRenderer
         protected override Android.Views.View GetCellCore(Xamarin.Forms.Cell item, Android.Views.View convertView,
             ViewGroup parent, Context context)
         {
-            var view = (CustomViewCell) item;
+            var cell = (CustomViewCell) item;
 
             var nativeCell = base.GetCellCore(item, convertView, parent, context);
-             nativeCell.Background = SetBackground(view.SelectedBackgroundColor.ToAndroid());
+             nativeCell.Background = CreateBackground(cell.SelectedBackgroundColor.ToAndroid());
             return nativeCell;
         }
 
-        private static LayerDrawable SetBackground(Android.Graphics.Color color)
+        private static LayerDrawable CreateBackground(Android.Graphics.Color color)
         {
             var colorDrawable = new ShapeDrawable();
             colorDrawable.Paint.Color = color;

@@ -66,11 +66,11 @@ namespace Evravan.Forms.Droid.CustomRenderer
         {
             // Range spans from Minimum to Maximum, assuming Minimum is not positive; an empty or
             // negative span leaves the pins unchanged.
-            var lowSpectrumWidth = Math.Abs(Element.Minimum) + Element.Maximum;
-            if (lowSpectrumWidth <= 0) return;
+            var spectrumWidth = Math.Abs(Element.Minimum) + Element.Maximum;
+            if (spectrumWidth <= 0) return;
 
             // Pins per unit, e.g. min -50, max 50 gives 0.8 per unit.
-            var unitLength = PinCount / lowSpectrumWidth;
+            var unitLength = PinCount / spectrumWidth;
 
             // Active range starts at the zero point, e.g. min -50 gives pin 40; value 25 ends at
             // 60, value -25 at 20.

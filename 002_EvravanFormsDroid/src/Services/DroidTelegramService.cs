@@ -12,48 +12,48 @@ namespace Evravan.Forms.Droid.Services
         public (int size, byte[] data) CreateRDTableTelegram(ushort index)
         {
             var size = new byte[1];
-            var danRecTel = new byte[250];
+            var telegram = new byte[250];
 
-            SPF.ProtocolHelper.CreateRDTableTelegram(index, size, danRecTel);
+            SPF.ProtocolHelper.CreateRDTableTelegram(index, size, telegram);
 
-            return (size[0], danRecTel);
+            return (size[0], telegram);
         }
 
         public (int size, byte[] data) CreateWRRDTableTelegram(ushort index, byte[] data, bool read)
         {
             var size = new byte[1];
-            var danRecTel = new byte[250];
+            var telegram = new byte[250];
             // Data longer than 250 bytes throws here, and Convert.ToByte throws above 255.
-            Array.Copy(data, danRecTel, data.Length);
+            Array.Copy(data, telegram, data.Length);
             size[0] = Convert.ToByte(data.Length);
 
-            SPF.ProtocolHelper.WR_RD_Table(index, Convert.ToByte(read ? 1 : 0), size, danRecTel);
+            SPF.ProtocolHelper.WR_RD_Table(index, Convert.ToByte(read ? 1 : 0), size, telegram);
 
-            return (size[0], danRecTel);
+            return (size[0], telegram);
         }
 
         public (int size, byte[] data) CreateWRTableTelegram(ushort index, byte[] data)
         {
             var size = new byte[1];
-            var danRecTel = new byte[250];
-            var size2 = new[] {Convert.ToByte(data.Length)};
+            var telegram = new byte[250];
+            var dataLength = new[] {Convert.ToByte(data.Length)};
 
-            SPF.ProtocolHelper.CreateWRTableTelegram(index, size2, data, size, danRecTel);
+            SPF.ProtocolHelper.CreateWRTableTelegram(index, dataLength, data, size, telegram);
 
-            return (size[0], danRecTel);
+            return (size[0], telegram);
         }
 
         public byte[] ReadTelegram(int size, byte[] data)
         {
             var received = new byte[1];
-            var danRecTel = new byte[250];
-            var size2 = new[] {Convert.ToByte(size)};
-            SPF.ProtocolHelper.ReadTelegram(size2, data, received, danRecTel);
+            var telegram = new byte[250];
+            var dataLength = new[] {Convert.ToByte(size)};
+            SPF.ProtocolHelper.ReadTelegram(dataLength, data, received, telegram);
 
             // Only the first received[0] bytes of the buffer are payload; e.g. 12 received gives a
             // 12-byte array.
             var respData = new byte[received[0]];
-            Array.Copy(danRecTel, respData, received[0]);
+            Array.Copy(telegram, respData, received[0]);
 
             return respData;
         }

@@ -70,8 +70,8 @@ namespace Evravan.Forms.Droid.Services
 
             email.PutExtra(Intent.ExtraStream, fileUri);
 
-            // Result is awaited through the activity using request code 1337.
-            return await _activity.StartActivityForResultAsync(Intent.CreateChooser(email, "E-Mail"), 1337);
+            // Result is awaited through the activity using its e-mail request code.
+            return await _activity.StartActivityForResultAsync(Intent.CreateChooser(email, "E-Mail"), BootstrapActivity.EmailRequestCode);
         }
 
         public override string GetAppVersion()
@@ -87,7 +87,7 @@ namespace Evravan.Forms.Droid.Services
             // With no focused view a throwaway view is created so a call is still made.
             var view = _activity.CurrentFocus ?? new View(_activity);
 
-            inputMethodManager.HideSoftInputFromWindow(view.WindowToken, 0);
+            inputMethodManager.HideSoftInputFromWindow(view.WindowToken, HideSoftInputFlags.None);
         }
 
         /// <summary>
@@ -103,9 +103,9 @@ namespace Evravan.Forms.Droid.Services
             if (Environment.ExternalStorageState != "mounted")
                 throw new Exception("Media is not ready! Status: " + Environment.ExternalStorageState);
 
-            var pathToCheck = GetFullPath(name);
+            var fullPath = GetFullPath(name);
 
-            await base.SaveFile(pathToCheck, data);
+            await base.SaveFile(fullPath, data);
         }
 
         public override Stream OpenFile(string name)
