@@ -1,4 +1,4 @@
-/* Stand-in for libspf.so, the telegram library that 002's SPF.ProtocolHelper imports: telegrams in a format of its own. */
+/* Stand-in for libspf.so, the telegram library that the Android head's SPF.ProtocolHelper imports: telegrams in a format of its own. */
 /*
  * Telegram format (this stand-in's own; all lengths one byte):
  *
