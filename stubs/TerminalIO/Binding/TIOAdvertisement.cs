@@ -1,4 +1,4 @@
-// Stand-in for the TerminalIO library's TIOAdvertisement (the advertisement a peripheral was found with); compiled into 003's TerminalIO.Droid.
+// Stand-in for the TerminalIO library's TIOAdvertisement (the advertisement a peripheral was found with); compiled into the binding's TerminalIO.Droid.
 namespace Com.Jalvemex.Terminalio
 {
     public class TIOAdvertisement : Java.Lang.Object
