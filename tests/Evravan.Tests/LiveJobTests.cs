@@ -99,6 +99,13 @@ namespace Evravan.Tests
             Assert.True(phone.WaitFor("Choose the operating mode"), phone.Show());
         }
 
+        private static void Choose(Phone.Phone phone, string item)
+        {
+            // A dropdown takes a choice once its subscription, made on a thread of its own, is in place.
+            Assert.Null(phone.Do("wait 1"));
+            Assert.Null(phone.Do("tap " + item));
+        }
+
         private static bool Enabled(Phone.Phone phone, string button) =>
             phone.WaitFor(() => phone.Screen.Render().Contains($"[{button}]")
                                 && !phone.Screen.Render().Contains($"[{button}] (disabled)"));
@@ -247,11 +254,11 @@ namespace Evravan.Tests
                 Assert.Null(phone.Do("tap Next"));
                 Assert.True(phone.WaitFor("Number of fixed frequencies"), phone.Show());
                 Assert.True(phone.WaitFor(() => log.Has("parameter 8 (Enable method) = 2")), phone.Show());
-                Assert.Null(phone.Do("tap 3 fixed frequencies"));
+                Choose(phone, "3 fixed frequencies");
                 Assert.True(phone.WaitFor(() => log.Has("parameter 55 (Fixed freq. mode) = 1")), phone.Show());
                 Assert.Null(phone.Do("tap Next"));
                 Assert.True(phone.WaitFor("Direction reversal"), phone.Show());
-                Assert.Null(phone.Do("tap Start/stop only"));
+                Choose(phone, "Start/stop only");
                 Assert.True(phone.WaitFor(() => log.Has("parameter 7 (Start/stop src.) = 11")), phone.Show());
 
                 Assert.Null(phone.Do("tap Finish"));
@@ -271,9 +278,7 @@ namespace Evravan.Tests
                 Assert.Null(phone.Do("tap Frequency setting mode"));
                 Assert.Null(phone.Do("tap Next"));
                 Assert.True(phone.WaitFor("( MMC direction of rotation )"), phone.Show());
-                // A dropdown takes a choice once its subscription, made on a thread of its own, is in place.
-                Assert.Null(phone.Do("wait 1"));
-                Assert.Null(phone.Do("tap MMC direction of rotation"));
+                Choose(phone, "MMC direction of rotation");
                 Assert.True(phone.WaitFor(() => log.Has("parameter 41 (Direction) = 3")), phone.Show());
 
                 // Start/stop source 8, the second "Undefined", also writes direction 0.

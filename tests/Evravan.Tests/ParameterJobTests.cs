@@ -63,6 +63,8 @@ namespace Evravan.Tests
             Assert.True(phone.WaitFor("( 3: MMC direction of rotation )"), phone.Show());
             Assert.DoesNotContain("Boost", phone.Show());
 
+            // A dropdown takes a choice once its subscription, made on a thread of its own, is in place.
+            phone.Do("wait 1");
             phone.Do("tap 3: MMC direction of rotation");
 
             Assert.True(phone.WaitFor(": 3: MMC direction of rotation"), phone.Show());
@@ -79,6 +81,8 @@ namespace Evravan.Tests
             // The last of the three dropdowns shows its choice once all items are in.
             Assert.True(phone.WaitFor($"PV2 unit{Environment.NewLine}: 0: bar"), phone.Show());
 
+            // A dropdown takes a choice once its subscription, made on a thread of its own, is in place.
+            phone.Do("wait 1");
             phone.Do("tap 1: psi");
 
             Assert.True(phone.WaitFor(() => Value(103) == 1), phone.Show());
